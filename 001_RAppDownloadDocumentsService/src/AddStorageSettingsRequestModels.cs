@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+namespace RAppDownloadDocumentsService
+{
+
+    /// <summary>
+    /// Frequency is in hours: 6, 12, 24, 168, or 720 for monthly. A StorageSettingId above 0 marks
+    /// a user with saved settings.
+    /// </summary>
+    public class StorageSettings
+    {
+        public int StorageSettingId { get; set; }
+        public Guid UserId { get; set; }
+        public bool EnableDownload { get; set; }
+        public int Frequency { get; set; }
+        public bool IsFinalContract { get; set; }
+        public bool IsTransparency { get; set; }
+        public bool IsSignerAttachment { get; set; }
+
+        public List<StorageOptions> StorageOptions { get; set; }
+
+    }
+    /// <summary>
+    /// StorageType "Local" or "Shared" is acted on; any other value is ignored.
+    /// </summary>
+    public class StorageOptions
+    {
+        public int StorageSettingId { get; set; }
+        public string StorageType { get; set; }
+
+        public string StoragePath { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ObteTia.PInvokeRestAPI.Models.Enum
+{
+    public enum ServerType
+    {
+        Production,
+        Staging,
+        Demo
+    }
+}

@@ -1,26 +1,32 @@
+using System.Configuration;
+
 namespace ObteTia.PInvokeRestAPI.Helpers
 {
     public static class APIConstants
     {
+        /// <summary>
+        /// Each URL a job calls can be pointed elsewhere by an appSettings key of the same name
+        /// in the running program's .config; the written value is the default.
+        /// </summary>
         public class APIUrls
         {
-            public readonly static string RCS_Prod = "https://webapi.rcs-service.example/";
-            public readonly static string RCS_Stage = "https://webapi.rcs-service-stage.example/";
+            public readonly static string RCS_Prod = ConfigurationManager.AppSettings["RCS_Prod"] ?? "https://webapi.rcs-service.example/";
+            public readonly static string RCS_Stage = ConfigurationManager.AppSettings["RCS_Stage"] ?? "https://webapi.rcs-service-stage.example/";
 
-            public readonly static string RSign_Prod = "https://webapi.sign-service.example/";
-            public readonly static string RSign_Stage = "https://api.sign-service-stage.example/";
+            public readonly static string RSign_Prod = ConfigurationManager.AppSettings["RSign_Prod"] ?? "https://webapi.sign-service.example/";
+            public readonly static string RSign_Stage = ConfigurationManager.AppSettings["RSign_Stage"] ?? "https://api.sign-service-stage.example/";
             public readonly static string RSign_Demo = "http://sign-service-demo.example:8131/";
             public readonly static string RSign_Local = "http://localhost:52265/";
-            public readonly static string RSign_App_Prod = "https://app.sign-service.example/";
-            public readonly static string RSign_App_Stage = "https://app.sign-service-stage.example/";
-            public readonly static string RMail_App_Prod = "https://app.mail-service.example/";
-            public readonly static string RMail_App_Stage = "https://app.mail-service-stage.example/";
+            public readonly static string RSign_App_Prod = ConfigurationManager.AppSettings["RSign_App_Prod"] ?? "https://app.sign-service.example/";
+            public readonly static string RSign_App_Stage = ConfigurationManager.AppSettings["RSign_App_Stage"] ?? "https://app.sign-service-stage.example/";
+            public readonly static string RMail_App_Prod = ConfigurationManager.AppSettings["RMail_App_Prod"] ?? "https://app.mail-service.example/";
+            public readonly static string RMail_App_Stage = ConfigurationManager.AppSettings["RMail_App_Stage"] ?? "https://app.mail-service-stage.example/";
             public readonly static string RSign_Core_Api_Local = "http://localhost:26656/";
-            public readonly static string RSign_Core_Api_Stage = "https://core-api.sign-service-stage.example/";
-            public readonly static string RSign_Core_Api_Prod = "https://core-api.sign-service.example/";
+            public readonly static string RSign_Core_Api_Stage = ConfigurationManager.AppSettings["RSign_Core_Api_Stage"] ?? "https://core-api.sign-service-stage.example/";
+            public readonly static string RSign_Core_Api_Prod = ConfigurationManager.AppSettings["RSign_Core_Api_Prod"] ?? "https://core-api.sign-service.example/";
 
-            public readonly static string RDocs_Prod = "https://api.docs-service.example/";
-            public readonly static string RDocs_Stage = "https://api.docs-service-stage.example/";
+            public readonly static string RDocs_Prod = ConfigurationManager.AppSettings["RDocs_Prod"] ?? "https://api.docs-service.example/";
+            public readonly static string RDocs_Stage = ConfigurationManager.AppSettings["RDocs_Stage"] ?? "https://api.docs-service-stage.example/";
             public readonly static string RDocs_SandBox = "https://api.docs-service-sandbox.example/";
         }
 

@@ -21,6 +21,17 @@ namespace ObteTia.PInvokeRestAPI.Models.RCS
         public string IPAddress { get; set; }
         public string Source { get; set; }
     }
+    /// <summary>
+    /// Reply of a sign-in: the token fields of the password grant, and the message the signing
+    /// service gives with a refusal.
+    /// </summary>
+    public class LoginResponse
+    {
+        public string access_token { get; set; }
+        public string token_type { get; set; }
+        public int expires_in { get; set; }
+        public string AuthMessage { get; set; }
+    }
     public class UserInfoResponse
     {
         public string Status { get; set; }

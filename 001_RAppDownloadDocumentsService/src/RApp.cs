@@ -16,6 +16,7 @@ using System.Text;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace RAppDownloadDocumentsService
 {
@@ -83,6 +84,7 @@ namespace RAppDownloadDocumentsService
                 {
                     if (IsValidToken(userToken))
                     {
+                        AddEntryToLogFile("Token is valid for user:" + userEmailAddress, "TRACE");
                         // Passing false skips the pending document count, which is only needed on
                         // a tick.
                         var storageSettingResponse = GetUserStorageSettings(false);
@@ -90,6 +92,7 @@ namespace RAppDownloadDocumentsService
                         {
                             AssignStorageTypeAndPath(storageSettingResponse.StorageSettings);//set user storage settings details
                             frequency = storageSettingResponse.StorageSettings.Frequency;
+                            AddEntryToLogFile("Storage settings are loaded: " + storageType + " storage, path \"" + storagePath + "\", frequency " + frequency.ToString(), "TRACE");
                         }
                         else
                         {
@@ -544,9 +547,46 @@ namespace RAppDownloadDocumentsService
         /// 
         private void SaveDocumentsInSharedFolder(APIResponseDownloadFinalEnvelope item, DataTable dtEnvelopeId)
         {
+            try
+            {
+                // A share that is already mounted (as on Linux) needs no credentials; otherwise
+                // connect to it with the ones saved for shared storage.
+                if (!string.IsNullOrEmpty(networkUsername) && !string.IsNullOrEmpty(networkPassword))
+                {
+                    var netResource = new NetResource { dwType = 1, lpRemoteName = storagePath };
+                    int result = WNetAddConnection2(netResource, networkPassword, networkUsername, 0);
+                    if (result != 0)
+                    {
+                        AddEntryToLogFile("Connecting to shared folder " + storagePath + " failed with error code: " + result.ToString(), "ERROR");
+                    }
+                }
 
-
+                SaveDocumentsInLocalFolder(item, dtEnvelopeId);
+            }
+            catch (Exception ex)
+            {
+                AddEntryToLogFile("Some error occured in SaveDocumentsInSharedFolder method and error message is: " + ex?.ToString(), "ERROR");
+            }
         }
+
+        /// <summary>
+        /// The network resource WNetAddConnection2 connects to; dwType 1 is a disk share.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private class NetResource
+        {
+            public int dwScope;
+            public int dwType;
+            public int dwDisplayType;
+            public int dwUsage;
+            public string lpLocalName;
+            public string lpRemoteName;
+            public string lpComment;
+            public string lpProvider;
+        }
+
+        [DllImport("mpr.dll", CharSet = CharSet.Unicode)]
+        private static extern int WNetAddConnection2(NetResource netResource, string password, string username, int flags);
         /// <summary>
         /// To save documents in Local folder
         /// </summary>

@@ -8,6 +8,7 @@ using System.IO;
 using System.Timers;
 using System.Threading.Tasks;
 using ObteTia.PInvokeRestAPI.Models.RCS;
+using ObteTia.PInvokeRestAPI.Models.RSign;
 using ObteTia.PInvokeRestAPI.Helpers;
 using Microsoft.Win32;
 using System.Net;

@@ -18,7 +18,7 @@ namespace Stubs.SignService
     /// users.json (e-mail, password, names, plan), storage.json (storage settings by e-mail) and
     /// documents.json (documents waiting for download, each naming a file in the folder).
     /// </summary>
-    public class SignServiceStub
+    public partial class SignServiceStub
     {
         /// <summary>
         /// One part of a multipart upload as the stand-in received it.
@@ -227,10 +227,40 @@ namespace Stubs.SignService
                 reported.ForEach(d => d["Reported"] = true);
                 Reply(context, 200, new { StatusMessage = "OK", Message = reported.Count + " documents reported" });
             }
-            else
+            else if ((lower == "api/v1/storage/rappsavedefaultuserstoragesettings" || lower == "api/v1/storage/rappsaveuserstoragesettingdetails" || lower == "api/v1/storage/rappupdateuserstoragesetting") && request.HttpMethod == "POST")
+            {
+                var save = JObject.Parse(Encoding.UTF8.GetString(body));
+                string email = ((string)save["EmailAddress"])?.ToLowerInvariant();
+                var settings = save["StorageSettings"] as JObject;
+                if (!Authorized(context, email))
+                {
+                    return;
+                }
+                if (settings == null || !(settings["StorageOptions"] is JArray options) || options.Count == 0)
+                {
+                    Reply(context, 400, new { StatusMessage = "BadRequest", Message = "Storage settings with a storage option are required" });
+                    return;
+                }
+                // The default is recorded only for a user who has no settings yet.
+                if (!(lower.EndsWith("rappsavedefaultuserstoragesettings") && storage[email] != null))
+                {
+                    settings["StorageSettingId"] = (int?)storage[email]?["StorageSettingId"] ?? storage.Count + 1;
+                    storage[email] = settings;
+                }
+                Reply(context, 200, new { StatusMessage = "OK", Message = "Storage settings saved", StorageSettings = storage[email] });
+            }
+            else if (!HandleRSign(context, path, body) && !HandleRMail(context, path, body) && !HandleRDocs(context, path, body) && !HandleNotifications(context, path, body))
             {
                 Reply(context, 404, new { Message = "No endpoint " + request.HttpMethod + " " + path });
             }
+        }
+
+        /// <summary>
+        /// The user whose token the AuthToken header carries, or null for a token it did not issue.
+        /// </summary>
+        private JObject UserOfAuthToken(HttpListenerContext context)
+        {
+            return tokens.TryGetValue(context.Request.Headers["AuthToken"] ?? "", out string email) ? FindUser(email) : null;
         }
 
         private string Issue(JObject user)

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System.Net;
 
-namespace RAppDownloadDocumentsService
+namespace ObteTia.PInvokeRestAPI.Models.RSign
 {
     /// <summary>
     /// RSignDownloadDocumentsCount is only needed when settings are requested with isCount true.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace RAppDownloadDocumentsService
+namespace ObteTia.PInvokeRestAPI.Models.RSign
 {
 
     /// <summary>
@@ -30,5 +30,14 @@ namespace RAppDownloadDocumentsService
         public string StorageType { get; set; }
 
         public string StoragePath { get; set; }
+    }
+
+    /// <summary>
+    /// Body of the storage settings saves: whose settings, and the settings to keep for them.
+    /// </summary>
+    public class UserStorageSettingsRequest
+    {
+        public string EmailAddress { get; set; }
+        public StorageSettings StorageSettings { get; set; }
     }
 }

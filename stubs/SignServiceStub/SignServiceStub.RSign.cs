@@ -1,4 +1,4 @@
-// Part of the SignServiceStub stand-in: the signing service's envelope, template and rule API (RSign).
+// Part of the SignServiceStub stand-in: the signing service's template and rule API and its sends (RSign).
 using System.Net;
 
 namespace Stubs.SignService

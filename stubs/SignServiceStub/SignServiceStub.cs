@@ -249,7 +249,7 @@ namespace Stubs.SignService
                 }
                 Reply(context, 200, new { StatusMessage = "OK", Message = "Storage settings saved", StorageSettings = storage[email] });
             }
-            else if (!HandleRSign(context, path, body) && !HandleRMail(context, path, body) && !HandleRDocs(context, path, body) && !HandleNotifications(context, path, body))
+            else if (!HandleRSign(context, path, body) && !HandleEnvelopes(context, path, body) && !HandleRMail(context, path, body) && !HandleRDocs(context, path, body) && !HandleNotifications(context, path, body))
             {
                 Reply(context, 404, new { Message = "No endpoint " + request.HttpMethod + " " + path });
             }

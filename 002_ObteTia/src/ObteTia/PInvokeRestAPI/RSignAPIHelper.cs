@@ -15,7 +15,7 @@ namespace ObteTia.PInvokeRestAPI
     /// Calls to the signing service. Each call sends the user's token in the AuthToken header, as
     /// the download service does.
     /// </summary>
-    public class RSignAPIHelper
+    public partial class RSignAPIHelper
     {
         /// <summary>
         /// As in RCSAPIHelper, each new instance replaces the log path and level for every instance.
@@ -28,7 +28,7 @@ namespace ObteTia.PInvokeRestAPI
             logLevel = loglevel;
         }
 
-        private static HttpClient NewClient(string token)
+        internal static HttpClient NewClient(string token)
         {
             var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRSignLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
@@ -40,7 +40,7 @@ namespace ObteTia.PInvokeRestAPI
         /// <summary>
         /// Posts the body as JSON and parses the reply, whatever its HTTP status.
         /// </summary>
-        private static T Post<T>(string endpoint, object body, string token)
+        internal static T Post<T>(string endpoint, object body, string token)
         {
             using (var client = NewClient(token))
             {
@@ -50,7 +50,7 @@ namespace ObteTia.PInvokeRestAPI
             }
         }
 
-        private static T Get<T>(string endpoint, string token)
+        internal static T Get<T>(string endpoint, string token)
         {
             using (var client = NewClient(token))
             {

@@ -1,0 +1,16 @@
+// Part of the SignServiceStub stand-in: the signing service's envelope upload and status API (RSign).
+using System.Net;
+
+namespace Stubs.SignService
+{
+    public partial class SignServiceStub
+    {
+        /// <summary>
+        /// Answers the request when it is one of this part's endpoints; false leaves it to the others.
+        /// </summary>
+        private bool HandleEnvelopes(HttpListenerContext context, string path, byte[] body)
+        {
+            return false;
+        }
+    }
+}

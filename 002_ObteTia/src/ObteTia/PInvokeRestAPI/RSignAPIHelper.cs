@@ -28,7 +28,7 @@ namespace ObteTia.PInvokeRestAPI
             logLevel = loglevel;
         }
 
-        internal static HttpClient NewClient(string token)
+        private static HttpClient NewClient(string token)
         {
             var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRSignLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
@@ -40,7 +40,7 @@ namespace ObteTia.PInvokeRestAPI
         /// <summary>
         /// Posts the body as JSON and parses the reply, whatever its HTTP status.
         /// </summary>
-        internal static T Post<T>(string endpoint, object body, string token)
+        private static T Post<T>(string endpoint, object body, string token)
         {
             using (var client = NewClient(token))
             {
@@ -50,7 +50,7 @@ namespace ObteTia.PInvokeRestAPI
             }
         }
 
-        internal static T Get<T>(string endpoint, string token)
+        private static T Get<T>(string endpoint, string token)
         {
             using (var client = NewClient(token))
             {

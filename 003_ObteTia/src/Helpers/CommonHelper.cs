@@ -14,7 +14,6 @@ namespace ObteTia.Helpers
     using System.Text.RegularExpressions;
     using BradeLix.PInvokeRestAPI.Models.RMail;
     using BradeLix.PInvokeRestAPI.Models.RDocs;
-    using BradeLix.PInvokeRestAPI.Models.RSMS;
     using EventInfo = BradeLix.PInvokeRestAPI.Models.RMail.EventInfo;
     /// <summary>
     /// Common Helpers

@@ -1,4 +1,3 @@
-using ObteTia.Properties;
 using System;
 
 namespace ObteTia.Helpers

@@ -374,10 +374,10 @@ namespace ObteTia.Services
                 // (REG_SZ), such as DefaultPrintAction, Server, LogLevel, ServerInstance or
                 // ChunkSize, the cast throws InvalidCastException and construction fails. When the
                 // key is missing, currentUserData is null and every read takes its default.
-                DefaultPrintAction = (PrintAction?)(currentUserData?.GetValue("DefaultPrintAction")) ??
+                DefaultPrintAction = (PrintAction?)(int?)(currentUserData?.GetValue("DefaultPrintAction")) ??
                     PrintAction.SendToNewEnvelope;
 
-                SelectedServer = (ServerType?)(currentUserData?.GetValue("Server")) ??
+                SelectedServer = (ServerType?)(int?)(currentUserData?.GetValue("Server")) ??
                     ServerType.Production;
 
                 ServerUrl = (string)(currentUserData?.GetValue("ServerUrl"));
@@ -395,7 +395,7 @@ namespace ObteTia.Services
                 Language =  ((string)currentUserData?.GetValue("Language"))
                     ?? "en-US"; //Default
 
-                LoggerLevel = (LogLevels?)(currentUserData?.GetValue("LogLevel")) ?? LogLevels.DEBUG;
+                LoggerLevel = (LogLevels?)(int?)(currentUserData?.GetValue("LogLevel")) ?? LogLevels.DEBUG;
 
                 // The registry copy of LogPath is stored wrapped in double quotes (see
                 // SaveCurrentUserLogSettings), so they are trimmed here. A missing value falls

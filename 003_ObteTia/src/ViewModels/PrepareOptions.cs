@@ -1,5 +1,3 @@
-using GongSolutions.Wpf.DragDrop;
-using Helpers;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using ObteTia.PInvokeRestAPI.Models.RSign;
@@ -7,7 +5,6 @@ using ObteTia.Helpers;
 using ObteTia.Models;
 using ObteTia.Models.Enum;
 using ObteTia.Services;
-using MinoZoRegistryService.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

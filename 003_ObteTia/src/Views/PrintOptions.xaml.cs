@@ -1,8 +1,8 @@
 using ObteTia.Helpers;
-using MinoZoPinvoke;
+using ObteTia.PInvokeRestAPI;
 using System.Windows;
 using System.Windows.Controls;
-using static ObteTia.Helpers.Constant;
+using static ObteTia.Helpers.Constants;
 
 namespace ObteTia.Views
 {

@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using ObteTia.Helpers;
 using ObteTia.Models.Enum;
-using ObteTia.Models.RMail;
-using ObteTia.Models.RSign;
 using ObteTia.PInvokeRestAPI.Helpers;
 using ObteTia.PInvokeRestAPI.Models.RMail;
 using ObteTia.PInvokeRestAPI.Models.RSign;

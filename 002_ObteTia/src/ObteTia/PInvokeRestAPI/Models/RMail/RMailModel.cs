@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ObteTia.PInvokeRestAPI.Models.RMail
 {
     /// <summary>
@@ -50,5 +52,50 @@ namespace ObteTia.PInvokeRestAPI.Models.RMail
         public bool EnablePasswordOptionFileShare { get; set; }
         public bool RmailSendPasswordFileShare { get; set; }
         public int CmbLinkExpiryDaysItem { get; set; }
+    }
+
+    /// <summary>
+    /// A document the message carries: DocumentId is the part name it was uploaded under.
+    /// </summary>
+    public class RMailDocument
+    {
+        public string DocumentId { get; set; }
+        public string FileName { get; set; }
+    }
+
+    /// <summary>
+    /// The message sent to the mail service; RAppType says which tab sent it (1 track and prove, 2
+    /// encrypt, 3 file share) and only that tab's settings object is set.
+    /// </summary>
+    public class RMailSendRequest
+    {
+        public List<string> To { get; set; }
+        public List<string> Cc { get; set; }
+        public List<string> Bcc { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public int RAppType { get; set; }
+        public RMailTrackProveSetting TrackProve { get; set; }
+        public RMailEncryptSetting Encrypt { get; set; }
+        public RMailFileShareSetting FileShare { get; set; }
+        public string Password { get; set; }
+        public List<RMailDocument> Documents { get; set; }
+    }
+
+    /// <summary>
+    /// The mail service's answer; ResultContent holds the id of the recorded message on success.
+    /// </summary>
+    public class RMailSendResponse
+    {
+        public string Status { get; set; }
+        public int StatusCode { get; set; }
+        public string StatusText { get; set; }
+        public string Message { get; set; }
+        public RMailSendResult ResultContent { get; set; }
+    }
+
+    public class RMailSendResult
+    {
+        public string MessageId { get; set; }
     }
 }

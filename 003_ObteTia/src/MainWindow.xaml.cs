@@ -1799,6 +1799,7 @@ namespace ObteTia
             App.RegistryService.RemoveRMailUserPlan();
             PrintOptions.FileInfo = new System.Collections.ObjectModel.ObservableCollection<FileDetails>();
             App.TrayIcon.ContextMenuStrip = menuSignedOut;
+            App.User = null;
 
         }
 

@@ -41,6 +41,16 @@ namespace ObteTia
         public static RSignAPIHelper RSignAPIHelper { get; private set; }
 
         /// <summary>
+        /// The document service client
+        /// </summary>
+        public static RDocsAPIHelper RDocsAPIHelper { get; private set; }
+
+        /// <summary>
+        /// The mail service client
+        /// </summary>
+        public static RMailAPIHelper RMailAPIHelper { get; private set; }
+
+        /// <summary>
         /// Files received over the pipe and not yet shown on the documents page
         /// </summary>
         public static List<FileStructure> FileQueue { get; } = new List<FileStructure>();
@@ -72,6 +82,8 @@ namespace ObteTia
             Logger = new Logger(logPath, RegistryService.LoggerLevel);
             RCSApiHelper = new RCSAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
             RSignAPIHelper = new RSignAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
+            RDocsAPIHelper = new RDocsAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
+            RMailAPIHelper = new RMailAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
             MinoZoResource = (ResourceDictionary)LoadComponent(new Uri("/ObteTia;component/src/Resources/MinoZoResource.xaml", UriKind.Relative));
             MinoZoResource["TrayIconName"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Convert.ToString(MinoZoResource["TrayIconName"]));
             // The window is only hidden, never closed, so the program runs until Quit calls Shutdown.

@@ -690,13 +690,13 @@ namespace ObteTia.Helpers
             }
             if (listEmail.Count > 0)
             {
-                IsValid = listEmail.Any(tr => !IsEmail(tr));
+                IsValid = !listEmail.Any(tr => !IsEmail(tr));
             }
             // With no separator at all, the whole input is tested as one address, and that result
             // replaces the list result.
             if (CheckValue.IndexOf(',') == -1 && CheckValue.IndexOf(';') == -1)
             {
-                IsValid = !IsEmail(CheckValue);
+                IsValid = IsEmail(CheckValue);
             }
             // When nothing was split, the raw input becomes the only entry, so Count is never
             // zero. A null CheckValue throws at the first IndexOf.

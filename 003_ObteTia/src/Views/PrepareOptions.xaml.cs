@@ -29,6 +29,29 @@ namespace ObteTia.Views
 
             // Lets page script call public members of ScriptingHelper through window.external.
             webBrowser.ObjectForScripting = new ScriptingHelper(this);
+
+            // WebBrowser.Source cannot be bound, so the view opens the view model's editor page.
+            webBrowser.Loaded += (s, e) =>
+            {
+                var viewModel = DataContext as ViewModels.PrepareOptions;
+                if (viewModel != null && viewModel.HtmlUri != null)
+                {
+                    webBrowser.Navigate(viewModel.HtmlUri);
+                }
+            };
+        }
+
+        /// <summary>
+        /// A recipient type chosen by the user re-runs the order rules; the first selection made
+        /// by the binding when a row appears does not.
+        /// </summary>
+        private void RecipientType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var command = ((ViewModels.PrepareOptions)DataContext).RecipientTypeCommand;
+            if (e.RemovedItems.Count > 0 && command.CanExecute(sender))
+            {
+                command.Execute(sender);
+            }
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,8 @@
 // Stand-in for the remote services the programs call: the sign-in service (RCS), the signing
-// service (RSign) and its storage/download API. Not the real services: a small HttpListener on
-// 127.0.0.1 whose state is loaded from a data folder and kept in memory.
+// service (RSign) with its storage/download API, the mail service (RMail) and the document service
+// (RDocs). Not the real services: a small HttpListener on 127.0.0.1 whose state is loaded from a
+// data folder and kept in memory. This file is the core (sign-in, storage, downloads, uploads);
+// the SignServiceStub.*.cs parts serve the other APIs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,8 +17,9 @@ namespace Stubs.SignService
 {
     /// <summary>
     /// Answers every request from the request itself and the state loaded from the data folder:
-    /// users.json (e-mail, password, names, plan), storage.json (storage settings by e-mail) and
-    /// documents.json (documents waiting for download, each naming a file in the folder).
+    /// users.json (e-mail, password, names, plan), storage.json (storage settings by e-mail),
+    /// documents.json (documents waiting for download, each naming a file in the folder), and the
+    /// parts' own files (templates.json, envelopes.json, notifications.json).
     /// </summary>
     public partial class SignServiceStub
     {

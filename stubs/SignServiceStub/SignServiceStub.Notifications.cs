@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
@@ -47,7 +46,7 @@ namespace Stubs.SignService
             }
             notificationData = notificationData ?? JObject.Parse(ReadOrDefault("notifications.json", "{}"));
             string auth = context.Request.Headers["Authorization"];
-            JObject user = service == "RSign" ? UserOfAuthToken(context) : service == "RMail" ? UserOfHeader(auth, "bearer ") : UserOfSignedJwt(auth);
+            JObject user = service == "RSign" ? UserOfAuthToken(context) : service == "RMail" ? UserOfHeader(auth, "bearer ") : UserOfJwt(auth);
             JObject request = post && body.Length > 0 ? JObject.Parse(Encoding.UTF8.GetString(body)) : new JObject();
             string email = ((string)user?["Email"])?.ToLowerInvariant();
             // The user a request names in its path or body must be the token's user.
@@ -104,30 +103,6 @@ namespace Stubs.SignService
         private static void NotificationReply(HttpListenerContext context, int status, string text, JToken content)
         {
             Reply(context, status, new { Status = status == 200 ? "Success" : "Error", StatusCode = status, StatusText = text, StatusMessage = text, Message = new[] { new { Messages = text, MessageId = status.ToString() } }, ResultContent = content });
-        }
-
-        /// <summary>
-        /// The user named by the "id" claim of an unexpired bearer JWT signed with the key of
-        /// TokenHelper (002), or null.
-        /// </summary>
-        private JObject UserOfSignedJwt(string header)
-        {
-            string[] parts = header != null && header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header.Substring(7).Trim().Split('.') : new string[0];
-            if (parts.Length != 3)
-            {
-                return null;
-            }
-            using (var hmac = new HMACSHA256(Encoding.ASCII.GetBytes("REPLACE_WITH_JWT_SIGNING_KEY_OF_AT_LEAST_32_CHARS")))
-            {
-                string signature = Convert.ToBase64String(hmac.ComputeHash(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-                if (signature != parts[2])
-                {
-                    return null;
-                }
-            }
-            string payload = parts[1].Replace('-', '+').Replace('_', '/');
-            var claims = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(payload.PadRight(payload.Length + (4 - payload.Length % 4) % 4, '='))));
-            return (long)claims["exp"] > DateTimeOffset.UtcNow.ToUnixTimeSeconds() ? FindUser((string)claims["id"]) : null;
         }
     }
 }

@@ -226,7 +226,7 @@ namespace ObteTia.ViewModels
                 }
                 recipients.AddRange(to.ListEmails);
             }
-            if (IsLimitReadersChecked)
+            if (IsLimitReadersChecked && RDocCreateEnabled)
             {
                 var readers = CommonHelper.HandleValidations(AuthorizedReaders ?? string.Empty);
                 if (!readers.IsValid)

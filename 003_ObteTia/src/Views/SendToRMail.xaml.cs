@@ -23,6 +23,16 @@ namespace ObteTia.Views
             // The page script calls back through this object to push the edited body into the view
             // model, keeping the two in sync.
             webBrowser.ObjectForScripting = new ScriptingRMailHelper(this);
+
+            // WebBrowser.Source cannot be bound, so the view opens the view model's editor page.
+            webBrowser.Loaded += (s, e) =>
+            {
+                var viewModel = DataContext as ViewModels.SendToRMail;
+                if (viewModel != null && viewModel.HtmlUri != null)
+                {
+                    webBrowser.Navigate(viewModel.HtmlUri);
+                }
+            };
             // Cc and Bcc start hidden, and CcBccLinks is shown only while both are hidden.
             Cc.Visibility = Visibility.Collapsed;
             BorderCc.Visibility = Visibility.Collapsed;

@@ -6,6 +6,7 @@ using ObteTia.Helpers;
 using ObteTia.Models;
 using ObteTia.Models.Enum;
 using ObteTia.PInvokeRestAPI;
+using ObteTia.PInvokeRestAPI.Helpers;
 using ObteTia.Services;
 
 namespace ObteTia
@@ -80,6 +81,23 @@ namespace ObteTia
             RegistryService = new RegistryService();
             var logPath = string.IsNullOrEmpty(RegistryService.LogPath) ? tempLogPath : RegistryService.LogPath;
             Logger = new Logger(logPath, RegistryService.LoggerLevel);
+            // Until Settings is saved the registry holds no server URLs; the links use the selected server's.
+            if (string.IsNullOrEmpty(RegistryService.ServerUrl))
+            {
+                RegistryService.ServerUrl = RegistryService.SelectedServer == ServerType.Staging ? APIConstants.APIUrls.RSign_App_Stage : APIConstants.APIUrls.RSign_App_Prod;
+            }
+            if (string.IsNullOrEmpty(RegistryService.RMailServerUrl))
+            {
+                RegistryService.RMailServerUrl = RegistryService.SelectedServer == ServerType.Staging ? APIConstants.APIUrls.RMail_App_Stage : APIConstants.APIUrls.RMail_App_Prod;
+            }
+            // GetBrowser, used by every link, needs InstalledBrowsers.
+            RegistryService.GetBrowserList();
+            // The action items are asked for with this installation's key, made once and kept under "Guid".
+            if (string.IsNullOrEmpty(RegistryService.SeedGuid))
+            {
+                RegistryService.SeedGuid = Guid.NewGuid().ToString();
+                RegistryService.SetRegistryKeyVal("Guid", RegistryService.SeedGuid);
+            }
             RCSApiHelper = new RCSAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
             RSignAPIHelper = new RSignAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
             RDocsAPIHelper = new RDocsAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);

@@ -107,6 +107,10 @@ namespace ObteTia.Tests
             string encrypted = Encrypt.EncryptQueryString(text, "esignapp");
             Assert.NotEqual(text, encrypted);
             Assert.Equal(text, Encrypt.Decrypt(encrypted, "esignapp"));
+            // A failure gives no text, not the error message in its place.
+            Assert.Null(Encrypt.EncryptQueryString(text, "short"));
+            Assert.Null(Encrypt.Decrypt(encrypted, "short"));
+            Assert.Null(Encrypt.Decrypt("not base64", "esignapp"));
         }
 
         [Fact]

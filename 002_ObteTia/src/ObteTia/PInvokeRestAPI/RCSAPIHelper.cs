@@ -129,15 +129,15 @@ namespace ObteTia.PInvokeRestAPI
             new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetUserInfo is called", "RCSAPIHelper.cs", "AuthenticateUser", 102);
 
             HttpResponseMessage response = new HttpResponseMessage();
-            var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
+            using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("Authorization", tokenType + " " + token);
             var httpContent = client.GetAsync(APIConstants.Endpoint.RCS.RSignUserInfo).Result.Content.ReadAsStringAsync();
             // The body is parsed once into a loose object and then turned back into text before
-            // the typed parse. An empty body gives null here, and ToString then throws.
+            // the typed parse. An empty body gives null, which is returned as no answer.
             var returnValue = JsonConvert.DeserializeObject(httpContent.Result);
-            return JsonConvert.DeserializeObject<UserInfoResponse>(returnValue.ToString());
+            return returnValue == null ? null : JsonConvert.DeserializeObject<UserInfoResponse>(returnValue.ToString());
         }
         public RMailUserInfoResponse GetRMailUserInfo(string tokenType, string token)
         {
@@ -145,13 +145,13 @@ namespace ObteTia.PInvokeRestAPI
             new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRMailUserInfo is called", "RCSAPIHelper.cs", "GetRMailUserInfo", 117);
 
             HttpResponseMessage response = new HttpResponseMessage();
-            var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
+            using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("Authorization", tokenType + " " + token);
             var httpContent = client.GetAsync(APIConstants.Endpoint.RCS.RMailUserInfo).Result.Content.ReadAsStringAsync();
             var returnValue = JsonConvert.DeserializeObject(httpContent.Result);
-            return JsonConvert.DeserializeObject<RMailUserInfoResponse>(returnValue.ToString());
+            return returnValue == null ? null : JsonConvert.DeserializeObject<RMailUserInfoResponse>(returnValue.ToString());
         }
         /// <summary>
         /// A server value of 1 points the reset link at staging; any other value points it at
@@ -173,7 +173,7 @@ namespace ObteTia.PInvokeRestAPI
             var json = JsonConvert.SerializeObject(model);
             StringContent stringContent = new StringContent(json, Encoding.UTF8, "application/json");
 
-            var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
+            using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             var httpContent = client.PostAsync(APIConstants.Endpoint.RSign.Account.ForgotPassword, stringContent).Result.Content.ReadAsStringAsync();
@@ -193,13 +193,13 @@ namespace ObteTia.PInvokeRestAPI
             new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRMailUserInfo is called", "RCSAPIHelper.cs", "GetRMailUserInfo", 151);
 
             HttpResponseMessage response = new HttpResponseMessage();
-            var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
+            using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             client.DefaultRequestHeaders.Add("Authorization", tokenType + " " + token);
             var httpContent = client.GetAsync(APIConstants.Endpoint.RCS.RDocsUserInfo).Result.Content.ReadAsStringAsync();
             var returnValue = JsonConvert.DeserializeObject(httpContent.Result);
-            return JsonConvert.DeserializeObject<RDocsUserInfoResponse>(returnValue.ToString());
+            return returnValue == null ? null : JsonConvert.DeserializeObject<RDocsUserInfoResponse>(returnValue.ToString());
         }
     }
 }

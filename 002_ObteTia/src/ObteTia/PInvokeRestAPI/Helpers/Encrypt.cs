@@ -8,7 +8,6 @@ namespace ObteTia.PInvokeRestAPI.Helpers
     public static class Encrypt
     {
         #region "Variables"
-        static byte[] key = new byte[0];
         static readonly byte[] IV = new byte[8] { 0x12, 0x34, 0x56, 0x78, 0x90, 0xAB, 0xCD, 0xEF };
         #endregion
         #region "Methods"
@@ -20,7 +19,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 {
                     return null;
                 }
-                key = Encoding.UTF8.GetBytes(sEncryptionKey);
+                byte[] key = Encoding.UTF8.GetBytes(sEncryptionKey);
                 var objDesProvider = new DESCryptoServiceProvider();
                 byte[] encryptedBytes = Convert.FromBase64String(stringToDecrypt);
                 var ms = new MemoryStream();
@@ -29,9 +28,9 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 cs.FlushFinalBlock();
                 return Encoding.UTF8.GetString(ms.ToArray());
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                return null;
             }
         }
 
@@ -49,7 +48,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 {
                     return null;
                 }
-                key = Encoding.UTF8.GetBytes(SEncryptionKey);
+                byte[] key = Encoding.UTF8.GetBytes(SEncryptionKey);
 
                 var objDesProvider = new DESCryptoServiceProvider();
                 byte[] inputData = Encoding.UTF8.GetBytes(stringToEncrypt);
@@ -59,9 +58,9 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 cs.FlushFinalBlock();
                 return Convert.ToBase64String(ms.ToArray());
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return ex.Message;
+                return null;
             }
         }
 

@@ -57,11 +57,12 @@ namespace ObteTia.PInvokeRestAPI.Helpers
             }
             catch (WebException ex)
             {
+                new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.Message);
                 return ex.Response as HttpWebResponse;
             }
             catch (Exception ex)
             {
-                new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, ex.Message);
+                new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.Message);
                 return null;
             }
         }

@@ -650,7 +650,7 @@ namespace RAppDownloadDocumentsService
         {
             try
             {
-                bool isFinal = true;
+                bool isFinal = false;
                 bool isTransparency = false;
                 bool isSignerAttachment = false;
                 if (item.FileType == "Final Signed Document")
@@ -678,6 +678,10 @@ namespace RAppDownloadDocumentsService
                         {
                             row["DownloadedDate"] = DateTime.UtcNow;
 
+                            if (item.FileType == "Final Signed Document")
+                            {
+                                row["IsFinalContract"] = isFinal;
+                            }
                             if (item.FileType == "Transparency Document")
                             {
                                 row["IsTransparency"] = isTransparency;
@@ -876,7 +880,7 @@ namespace RAppDownloadDocumentsService
             try
             {
                 HttpResponseMessage response = new HttpResponseMessage();
-                var httpClient = new HttpClient
+                using var httpClient = new HttpClient
                 {
                     BaseAddress = new Uri(GetRCSLink())
                 };

@@ -79,6 +79,8 @@ namespace ObteTia
         private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
         [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         private static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, IntPtr wParam, IntPtr lParam);
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
 
         /// <summary>
         /// Gets or sets the page shown in the main window
@@ -438,13 +440,15 @@ namespace ObteTia
                 Hide();
                 _AppLaunch = false;
                 // FindWindow matches any top-level window with exactly this title, including the
-                // duplicate-file MessageBox. Only the first match per title is closed. 0x0010
-                // equals WM_CLOSE (16), which asks the window to close.
+                // duplicate-file MessageBox; only the first match per title is closed, and only
+                // when this process owns it. 0x0010 equals WM_CLOSE (16), which asks the window
+                // to close.
                 IntPtr POpenWindow = FindWindow(null, "Warning");
                 IntPtr COpenWindow = FindWindow(null, "Confirmation");
-                if (POpenWindow != IntPtr.Zero)
+                uint processId = (uint)Process.GetCurrentProcess().Id;
+                if (POpenWindow != IntPtr.Zero && GetWindowThreadProcessId(POpenWindow, out uint pOwnerId) != 0 && pOwnerId == processId)
                     SendMessage(POpenWindow, 0x0010, IntPtr.Zero, IntPtr.Zero);
-                if (COpenWindow != IntPtr.Zero)
+                if (COpenWindow != IntPtr.Zero && GetWindowThreadProcessId(COpenWindow, out uint cOwnerId) != 0 && cOwnerId == processId)
                     SendMessage(COpenWindow, 0x0010, IntPtr.Zero, IntPtr.Zero);
             }));
             // Runs at once, while the hide above is still queued on the dispatcher.
@@ -833,9 +837,12 @@ namespace ObteTia
                     var response = JsonConvert.DeserializeObject<List<FileStructure>>(ss.ReadString());
                     if (response != null)
                     {
-                        foreach (var gg in response)
+                        lock (App.FileQueue)
                         {
-                            App.FileQueue.Add(gg);
+                            foreach (var gg in response)
+                            {
+                                App.FileQueue.Add(gg);
+                            }
                         }
                     }
 
@@ -920,7 +927,14 @@ namespace ObteTia
             var result = CheckExistanceOfTokenAndUsernameInRegistry();
             if (result)
             {
-                var files = App.FileQueue;
+                // The pipe thread adds to the queue while this may run on either thread, so the
+                // queued files are taken out under the lock and each goes to one caller only.
+                List<FileStructure> files;
+                lock (App.FileQueue)
+                {
+                    files = new List<FileStructure>(App.FileQueue);
+                    App.FileQueue.Clear();
+                }
                 try
                 {
                     // The list is rebuilt after an e-mail was sent or on first use; otherwise
@@ -931,10 +945,10 @@ namespace ObteTia
                     }
 
                     var duplicateFileCount = 0;
-                    // Walks the queue from the end so RemoveAt(i) only shifts entries already
-                    // visited. Every queued file is removed, whether it was listed or counted as a
+                    // Walks the taken files from the end so RemoveAt(i) only shifts entries already
+                    // visited. Every taken file is removed, whether it was listed or counted as a
                     // duplicate.
-                    for (var i = App.FileQueue.Count - 1; i >= 0; i--)
+                    for (var i = files.Count - 1; i >= 0; i--)
                     {
                         // A file is a duplicate when a listed file has the same name ignoring
                         // case, e.g. "Report.PDF" against "report.pdf". Duplicates are dropped,
@@ -956,7 +970,7 @@ namespace ObteTia
                             duplicateFileCount = duplicateFileCount + 1;
                         }
 
-                        App.FileQueue.RemoveAt(i);
+                        files.RemoveAt(i);
                     }
                     // One warning covers any number of duplicates. Its caption "Warning" is the
                     // title MinimizeToTray searches for and closes.
@@ -1047,10 +1061,13 @@ namespace ObteTia
                     UpdateUserDefaultSeetings(defaultDirectoryPath);
                     App.TrayIcon.ContextMenuStrip = menuSignedIn;
                     ShowPrintOption();
-                    // Set only after the documents page is shown. If anything above throws, the
-                    // flag stays false.
-                    IsSignedInSuccess = true;
-                    App.TrayIcon.ShowBalloonTip(3000, Convert.ToString(App.MinoZoResource["MinoZoPrintDriver"]), Convert.ToString(App.MinoZoResource["Notification_Connected"]), WinFormsClasses.ToolTipIcon.Info);
+                    // Set only after the documents page is shown. If anything above throws, or
+                    // ShowPrintOption falls back to the login page, the flag stays false.
+                    if (!IsLoginScreen)
+                    {
+                        IsSignedInSuccess = true;
+                        App.TrayIcon.ShowBalloonTip(3000, Convert.ToString(App.MinoZoResource["MinoZoPrintDriver"]), Convert.ToString(App.MinoZoResource["Notification_Connected"]), WinFormsClasses.ToolTipIcon.Info);
+                    }
                     LoginWindow.FaSpinner = Visibility.Collapsed;
                 }
             }
@@ -1685,6 +1702,7 @@ namespace ObteTia
             // The count is the sum over enabled sources, e.g. RSign 3 + RMail 5 + RDocs 4 = 12,
             // which the badge shows as "9+".
             NotificationCount = 0;
+            EnabledNotification = false;
             var rsignNotification = App.RegistryService.GetNotificationEnabledSetting("RSignNotificationEnabled");
             if (rsignNotification == true)
             {

@@ -19,7 +19,7 @@ namespace ObteTia.Helpers
             FileName = string.Format("{0}.{1}-{2}-{3}.txt", Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName)), DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 
 
-            if (!Directory.Exists(Path.GetDirectoryName(FileName)))
+            if (Path.GetDirectoryName(FileName) != string.Empty && !Directory.Exists(Path.GetDirectoryName(FileName)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(FileName));
             }

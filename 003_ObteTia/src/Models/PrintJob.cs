@@ -17,8 +17,8 @@ namespace ObteTia.Models
         public string ErrorMessage { get; set; }
 
         /// <summary>
-        /// Defaults give a new job aimed at a new envelope, with empty strings so the writer never
-        /// gets null.
+        /// Defaults give a new job aimed at a new envelope, with empty strings and content so the
+        /// writer never gets null.
         /// </summary>
         public PrintJob()
         {
@@ -27,7 +27,7 @@ namespace ObteTia.Models
             DateCreated = DateTime.Now;
             EnvelopeId = Guid.Empty;
             Name = string.Empty;
-            Content = null;
+            Content = new byte[0];
             ErrorCode = string.Empty;
             ErrorMessage = string.Empty;
         }
@@ -48,6 +48,7 @@ namespace ObteTia.Models
                     writer.Write(DateCreated.Ticks);
                     // The GUID is stored as text, so Parse needs a form Guid.Parse accepts.
                     writer.Write(EnvelopeId.ToString());
+                    writer.Write(TemplateDocumentId);
                     writer.Write(Name);
                     // Length prefix lets Parse read back exactly this many content bytes.
                     writer.Write(Content.Length);
@@ -55,9 +56,8 @@ namespace ObteTia.Models
                     writer.Write(ErrorCode);
                     writer.Write(ErrorMessage);
 
-                    // GetBuffer returns the whole internal buffer, which can be longer than the
-                    // data written, so trailing zero bytes may follow.
-                    bytes = ms.GetBuffer();
+                    // ToArray copies only the bytes written, with no trailing zeros from the buffer.
+                    bytes = ms.ToArray();
                 }
             }
             return bytes;
@@ -79,6 +79,7 @@ namespace ObteTia.Models
                     // Ticks restore the time but not its Kind, which becomes Unspecified.
                     DateTime dateCreated = new DateTime(reader.ReadInt64());
                     Guid envelopeId = Guid.Parse(reader.ReadString());
+                    int templateDocumentId = reader.ReadInt32();
                     string name = reader.ReadString();
                     int len = reader.ReadInt32();
                     byte[] content = reader.ReadBytes(len);
@@ -90,6 +91,7 @@ namespace ObteTia.Models
                         Status = status,
                         DateCreated = dateCreated,
                         EnvelopeId = envelopeId,
+                        TemplateDocumentId = templateDocumentId,
                         Name = name,
                         Content = content,
                         ErrorCode = errorCode,

@@ -251,9 +251,10 @@ namespace ObteTia.Services
                     // non-numeric version value makes double.Parse throw, which is caught and only
                     // logged at TRACE.
                     var vobj = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CurrentMajorVersionNumber", null);
+                    using RegistryKey edgeStorage = Registry.CurrentUser.OpenSubKey(@"Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppContainer\Storage\microsoft.microsoftedge_8wekyb3d8bbwe");
                     if (vobj != null
                         && double.Parse(vobj.ToString()) >= 10
-                        && Registry.CurrentUser.OpenSubKey(@"Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppContainer\Storage\microsoft.microsoftedge_8wekyb3d8bbwe") != null)
+                        && edgeStorage != null)
                     {
                         //win10 and application key exists
                         browserKeys["Microsoft Edge"] = @"microsoft-edge:";
@@ -474,11 +475,10 @@ namespace ObteTia.Services
                 using (RegistryKey localMachineData = Registry.LocalMachine.OpenSubKey(RegistryPath.HKLU_UninstallMinoZoPrintWow64,
                     true))
                 {
-                    // This assigns the quoted form back to the LogPath property, so after this
-                    // call the property holds surrounding quotes, for example C:\logs becomes
-                    // "C:\logs". A blank path is stored as an empty string.
-                    LogPath = string.IsNullOrWhiteSpace(LogPath) ? string.Empty : $"\"{LogPath}\"";
-                    localMachineData.SetValue("LogPath", LogPath ?? string.Empty);
+                    // The registry copy is stored in quotes, for example C:\logs becomes "C:\logs";
+                    // the LogPath property keeps the plain path. A blank path is stored as an empty
+                    // string.
+                    localMachineData.SetValue("LogPath", string.IsNullOrWhiteSpace(LogPath) ? string.Empty : $"\"{LogPath}\"");
                     localMachineData.SetValue("ServerInstance", ServerInstance);
                     localMachineData.SetValue("CustomServerInstance", CustomServerInstance ?? string.Empty);
                     localMachineData.SetValue("PersistLogin", Convert.ToInt32(PersistLogin));
@@ -506,14 +506,13 @@ namespace ObteTia.Services
                     userData.SetValue("AlwaysShowPrintingOptions", Convert.ToInt32(AlwaysShowPrintingOptions));
                     userData.SetValue("AutomaticallyGotoRSign", Convert.ToInt32(AutomaticallyGotoRSign));
                     userData.SetValue("ResetSessionOnFinish", Convert.ToInt32(ResetSessionOnFinish));
-                    // SetValue throws ArgumentNullException for a null value. A null Browser or
-                    // ServerUrl therefore stops the writes after it and is only logged; the values
-                    // already written remain.
-                    userData.SetValue("Browser", Browser);
+                    // SetValue throws ArgumentNullException for a null value, so a null Browser or
+                    // ServerUrl is saved as an empty string, which reads back as not set.
+                    userData.SetValue("Browser", Browser ?? string.Empty);
                     userData.SetValue("Language", Language ?? string.Empty);
                     userData.SetValue("LogLevel", (int)LoggerLevel);
                     userData.SetValue("LoginOnStartUp", Convert.ToInt32(LoginOnStartUp));
-                    userData.SetValue("ServerUrl", ServerUrl);
+                    userData.SetValue("ServerUrl", ServerUrl ?? string.Empty);
                 }
             }
             catch (Exception ex)
@@ -779,8 +778,8 @@ namespace ObteTia.Services
         }
 
         /// <summary>
-        /// Any failure, including a null address making SetValue throw, is swallowed silently, and
-        /// UserEmail keeps its previous value.
+        /// Any failure, including a null address making SetValue throw, is logged, and UserEmail
+        /// keeps its previous value.
         /// </summary>
         public void SetUserEmail(string useremail)
         {
@@ -792,8 +791,9 @@ namespace ObteTia.Services
                     UserEmail = useremail;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SetUserEmail");
             }
         }
 
@@ -874,7 +874,7 @@ namespace ObteTia.Services
                 if (settingData == null)
                     return null;
                 else
-                    return (string)settingData.GetValue("UserEmail", null);
+                    return (string)settingData.GetValue("version", null);
             }
         }
 
@@ -933,8 +933,11 @@ namespace ObteTia.Services
             // yields null.
             try
             {
-                if (Registry.CurrentUser.OpenSubKey(Constants.RegistryPath.HKCU_UninstallMinoZoPrint, true) == null)
-                    Registry.CurrentUser.CreateSubKey(Constants.RegistryPath.HKCU_UninstallMinoZoPrint, RegistryKeyPermissionCheck.Default);
+                using (RegistryKey existingKey = Registry.CurrentUser.OpenSubKey(Constants.RegistryPath.HKCU_UninstallMinoZoPrint, true))
+                {
+                    if (existingKey == null)
+                        Registry.CurrentUser.CreateSubKey(Constants.RegistryPath.HKCU_UninstallMinoZoPrint, RegistryKeyPermissionCheck.Default).Dispose();
+                }
 
                 using (RegistryKey addInData = Registry.CurrentUser.OpenSubKey(Constants.RegistryPath.HKCU_UninstallMinoZoPrint, true))
                 {
@@ -957,7 +960,7 @@ namespace ObteTia.Services
             var result = Constants.Defaults.MaxFileSize;
             try
             {
-                RegistryKey appSettings = Registry.LocalMachine.OpenSubKey(RegistryPath.HKLU_UninstallMinoZoPrintWow64);
+                using RegistryKey appSettings = Registry.LocalMachine.OpenSubKey(RegistryPath.HKLU_UninstallMinoZoPrintWow64);
                 if (appSettings != null)
                 {
                     var maxFileSizeObject = appSettings.GetValue("MaxFileSize");

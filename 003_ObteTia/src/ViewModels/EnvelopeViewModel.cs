@@ -26,6 +26,7 @@ namespace ObteTia.ViewModels
                 if (this._id != value)
                 {
                     this._id = value;
+                    this.OnPropertyChanged("Id");
                     if (this.IdChanged != null)
                     {
                         this.IdChanged();

@@ -35,6 +35,7 @@ namespace ObteTia.Views
                 if (HidePassword.Visibility == Visibility.Visible)
                 {
                     inpUserPassword.Text = txtPassword;
+                    txtPassword1 = txtPassword;
                 }
                 else
                 {
@@ -50,7 +51,8 @@ namespace ObteTia.Views
         {
             ShowPassword.Visibility = Visibility.Collapsed;
             HidePassword.Visibility = Visibility.Visible;
-            // Saves the current text before the real password is shown, so hiding can restore it.
+            // Saves the current text before the real password is shown, so hiding can restore it;
+            // edits made while it is shown replace the saved text.
             txtPassword1 = inpUserPassword.Text;
             inpUserPassword.Text = txtPassword;
         }

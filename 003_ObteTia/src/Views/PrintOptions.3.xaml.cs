@@ -27,6 +27,7 @@ namespace ObteTia.Views
                 if (HidePassword.Visibility == Visibility.Visible)
                 {
                     ((TextBox)inpUserPassword).Text = txtPassword;
+                    txtPassword1 = txtPassword;
                 }
                 else
                 {
@@ -41,7 +42,7 @@ namespace ObteTia.Views
         }
         /// <summary>
         /// The masked text is saved before the plain password replaces it, so hiding can bring back
-        /// the same mask.
+        /// the same mask; edits made while the password is shown replace the saved text.
         /// </summary>
         private void ShowPassword_Click(object sender, RoutedEventArgs e)
         {
@@ -105,6 +106,7 @@ namespace ObteTia.Views
                 if (HidePasswordFileShare.Visibility == Visibility.Visible)
                 {
                     ((TextBox)inpUserPasswordFileShare).Text = txtPasswordFileShare;
+                    txtPasswordFileShare1 = txtPasswordFileShare;
                 }
                 else
                 {

@@ -80,7 +80,7 @@ namespace ObteTia.Views
         {
             try
             {
-                CommonHelper.LaunchBrowser("http://localhost:3001/");
+                CommonHelper.LaunchBrowser(App.RegistryService.SelectedServer == ServerType.Staging ? APIConstants.APIUrls.RDocs_App_Stage : APIConstants.APIUrls.RDocs_App_Prod);
             }
             catch (Exception ex)
             {

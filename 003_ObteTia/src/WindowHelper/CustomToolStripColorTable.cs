@@ -17,6 +17,6 @@ namespace ObteTia.WindowHelper
         /// <summary>
         /// Slightly lighter than the background so a hovered item stays visible.
         /// </summary>
-        public override Color ButtonSelectedHighlight => ColorTranslator.FromHtml("#404040");
+        public override Color MenuItemSelected => ColorTranslator.FromHtml("#404040");
     }
 }

@@ -27,6 +27,8 @@ namespace ObteTia.PInvokeRestAPI.Helpers
 
             public readonly static string RDocs_Prod = ConfigurationManager.AppSettings["RDocs_Prod"] ?? "https://api.docs-service.example/";
             public readonly static string RDocs_Stage = ConfigurationManager.AppSettings["RDocs_Stage"] ?? "https://api.docs-service-stage.example/";
+            public readonly static string RDocs_App_Prod = ConfigurationManager.AppSettings["RDocs_App_Prod"] ?? "https://app.docs-service.example/";
+            public readonly static string RDocs_App_Stage = ConfigurationManager.AppSettings["RDocs_App_Stage"] ?? "https://app.docs-service-stage.example/";
             public readonly static string RDocs_SandBox = "https://api.docs-service-sandbox.example/";
         }
 

@@ -945,8 +945,7 @@ namespace ObteTia
                     }
 
                     var duplicateFileCount = 0;
-                    // Walks the taken files from the end so RemoveAt(i) only shifts entries already
-                    // visited. Every taken file is removed, whether it was listed or counted as a
+                    // Walks the taken files from the end; each is either listed or counted as a
                     // duplicate.
                     for (var i = files.Count - 1; i >= 0; i--)
                     {
@@ -969,8 +968,6 @@ namespace ObteTia
                         {
                             duplicateFileCount = duplicateFileCount + 1;
                         }
-
-                        files.RemoveAt(i);
                     }
                     // One warning covers any number of duplicates. Its caption "Warning" is the
                     // title MinimizeToTray searches for and closes.

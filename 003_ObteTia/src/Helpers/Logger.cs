@@ -19,9 +19,11 @@ namespace ObteTia.Helpers
             FileName = string.Format("{0}.{1}-{2}-{3}.txt", Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName)), DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
 
 
-            if (Path.GetDirectoryName(FileName) != string.Empty && !Directory.Exists(Path.GetDirectoryName(FileName)))
+            // A plain file name has no folder part, so there is no folder to create.
+            string directory = Path.GetDirectoryName(FileName);
+            if (directory != string.Empty && !Directory.Exists(directory))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FileName));
+                Directory.CreateDirectory(directory);
             }
 
             if (!File.Exists(FileName))

@@ -181,8 +181,8 @@ namespace ObteTia.Views
                                         {
                                             viewModel.CmbLinkExpiryDaysItem = new KeyValuePair<int, string>(14, 14 + " Days");
                                         }
-                                        // Whatever this if and else chain decides, the two
-                                        // assignments after it override it. The result is always a
+                                        // The chain keeps the share kind the user chose. When
+                                        // neither is chosen, the assignments after it make a
                                         // marked share, with transmission, message level and
                                         // password sending all false.
                                         if (viewModel.MarkedFileShare == true)
@@ -199,8 +199,11 @@ namespace ObteTia.Views
                                             viewModel.UnmarkedFileShare = viewModel.EnablePasswordOptionFileShare = false;
                                             viewModel.TransmissionFileShare = viewModel.RmailSendPasswordFileShare = true;
                                         }
-                                        viewModel.MarkedFileShare = true;
-                                        viewModel.TransmissionFileShare = viewModel.MessageLevelFileShare = viewModel.RmailSendPasswordFileShare = false;
+                                        if (!viewModel.MarkedFileShare && !viewModel.UnmarkedFileShare)
+                                        {
+                                            viewModel.MarkedFileShare = true;
+                                            viewModel.TransmissionFileShare = viewModel.MessageLevelFileShare = viewModel.RmailSendPasswordFileShare = false;
+                                        }
 
                                     }
                                     break;

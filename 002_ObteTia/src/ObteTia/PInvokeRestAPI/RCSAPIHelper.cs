@@ -15,7 +15,7 @@ namespace ObteTia.PInvokeRestAPI
 {
     public class RCSAPIHelper
     {
-        public static ObteTia.PInvokeRestAPI.Helpers.APILogger Logger;
+        public static APILogger Logger;
         /// <summary>
         /// These fields are static, so each new instance replaces the log path and level for every
         /// instance.
@@ -29,7 +29,7 @@ namespace ObteTia.PInvokeRestAPI
         }
         public LoginResponse AuthenticateUser(string username, string password)
         {
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "Authenticate user " + username, "RCSAPIHelper.cs", "AuthenticateUser", 32);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "Authenticate user " + username, "RCSAPIHelper.cs", "AuthenticateUser");
 
             string url;
 
@@ -55,7 +55,7 @@ namespace ObteTia.PInvokeRestAPI
                 }
                 catch (Exception ex)
                 {
-                    new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.ToString(), "RCSAPIHelper.cs", "AuthenticateUser", 49);
+                    new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.ToString(), "RCSAPIHelper.cs", "AuthenticateUser");
                     // "throw ex" sends the exception on but resets its stack trace to this point.
                     throw ex;
                 }
@@ -65,7 +65,7 @@ namespace ObteTia.PInvokeRestAPI
 
         public LoginResponse RSignAuthenticateUser(string username, string password)
         {
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "RSignAuthenticateUser is called for username =" + username, "RCSAPIHelper.cs", "RSignAuthenticateUser", 58);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "RSignAuthenticateUser is called for username =" + username, "RCSAPIHelper.cs", "RSignAuthenticateUser");
 
             try
             {
@@ -82,17 +82,17 @@ namespace ObteTia.PInvokeRestAPI
                         userLoginToken.Password = password;
 
                         userLoginToken.Source = "RApp";
-                        StringContent _StringContent = new StringContent(JsonConvert.SerializeObject(userLoginToken), Encoding.UTF8, "application/json");
+                        StringContent stringContent = new StringContent(JsonConvert.SerializeObject(userLoginToken), Encoding.UTF8, "application/json");
 
                         // .Result blocks the calling thread until the reply arrives.
-                        var response = client.PostAsync(APIConstants.Endpoint.RSign.Authentication.AuthenticateUser, _StringContent).Result;
+                        var response = client.PostAsync(APIConstants.Endpoint.RSign.Authentication.AuthenticateUser, stringContent).Result;
                         var responseObject = new StreamReader(response.Content.ReadAsStreamAsync().Result).ReadToEnd();
                         // The body is parsed before the status is checked, so the server's error
                         // message is available on failure.
                         var model = JsonConvert.DeserializeObject<LoginResponse>(responseObject);
                         if (response.StatusCode != HttpStatusCode.OK)
                         {
-                            new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, "User is not authenticated", "RCSAPIHelper.cs", "RSignAuthenticateUser", 80);
+                            new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, "User is not authenticated", "RCSAPIHelper.cs", "RSignAuthenticateUser");
                             // Only this one message, compared without regard to case, is passed
                             // through to the caller; any other failure becomes a generic message.
                             if(model!=null && model.AuthMessage != null && model.AuthMessage.ToLower()== "your it administrator has restricted direct login to this application for your domain. please use your single sign-on to login to the application.")
@@ -106,7 +106,7 @@ namespace ObteTia.PInvokeRestAPI
                         }
                         else
                         {
-                            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "User is  authenticated", "RSignAPIHelper.cs", "RSignAuthenticateUser", 89);
+                            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "User is  authenticated", "RCSAPIHelper.cs", "RSignAuthenticateUser");
                         }
 
                         return model;
@@ -115,7 +115,7 @@ namespace ObteTia.PInvokeRestAPI
             }
             catch (Exception ex)
             {
-                new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.ToString(), "RCSAPIHelper.cs", "RSignAuthenticateUser", 96);
+                new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, ex.ToString(), "RCSAPIHelper.cs", "RSignAuthenticateUser");
                 throw ex;
             }
         }
@@ -126,9 +126,8 @@ namespace ObteTia.PInvokeRestAPI
         public UserInfoResponse GetUserInfo(string tokenType, string token)
         {
 
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetUserInfo is called", "RCSAPIHelper.cs", "AuthenticateUser", 102);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetUserInfo is called", "RCSAPIHelper.cs", "GetUserInfo");
 
-            HttpResponseMessage response = new HttpResponseMessage();
             using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -142,9 +141,8 @@ namespace ObteTia.PInvokeRestAPI
         public RMailUserInfoResponse GetRMailUserInfo(string tokenType, string token)
         {
 
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRMailUserInfo is called", "RCSAPIHelper.cs", "GetRMailUserInfo", 117);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRMailUserInfo is called", "RCSAPIHelper.cs", "GetRMailUserInfo");
 
-            HttpResponseMessage response = new HttpResponseMessage();
             using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -160,9 +158,8 @@ namespace ObteTia.PInvokeRestAPI
         public RestResponseMessage ForgotPassword(string userEmail, int server)
         {
 
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "ForgotPassword is called", "RCSAPIHelper.cs", "ForgotPassword", 132);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "ForgotPassword is called", "RCSAPIHelper.cs", "ForgotPassword");
 
-            HttpResponseMessage response = new HttpResponseMessage();
 
             ForgotPasswordModel model = new ForgotPasswordModel()
             {
@@ -179,7 +176,7 @@ namespace ObteTia.PInvokeRestAPI
             var httpContent = client.PostAsync(APIConstants.Endpoint.RSign.Account.ForgotPassword, stringContent).Result.Content.ReadAsStringAsync();
             var returnValue = JsonConvert.DeserializeObject<RestResponseMessage>(httpContent.Result);
             // ToString is not overridden, so this logs the type name and not the response fields.
-            new APILogger(logPath, logLevel).Log(APILogLevels.DEBUG, "Response : "+returnValue?.ToString(), "RCSAPIHelper.cs", "ForgotPassword", 145);
+            new APILogger(logPath, logLevel).Log(APILogLevels.DEBUG, "Response : "+returnValue?.ToString(), "RCSAPIHelper.cs", "ForgotPassword");
             return returnValue;
             
         }
@@ -190,9 +187,8 @@ namespace ObteTia.PInvokeRestAPI
         public async Task<RDocsUserInfoResponse> GetRDocsUserInfo(string tokenType, string token)
         {
 
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRMailUserInfo is called", "RCSAPIHelper.cs", "GetRMailUserInfo", 151);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "GetRDocsUserInfo is called", "RCSAPIHelper.cs", "GetRDocsUserInfo");
 
-            HttpResponseMessage response = new HttpResponseMessage();
             using var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRCSLink()) };
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));

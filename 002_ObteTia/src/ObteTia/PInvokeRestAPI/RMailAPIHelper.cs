@@ -35,7 +35,7 @@ namespace ObteTia.PInvokeRestAPI
         /// </summary>
         public string UploadDocument(string token, string fileName, byte[] file)
         {
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "UploadDocument is called for " + fileName, "RMailAPIHelper.cs", "UploadDocument", 37);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "UploadDocument is called for " + fileName, "RMailAPIHelper.cs", "UploadDocument");
             string documentId = Guid.NewGuid().ToString("N");
             var parameters = new Dictionary<string, object>
             {
@@ -45,7 +45,7 @@ namespace ObteTia.PInvokeRestAPI
             {
                 if (response == null || response.StatusCode != HttpStatusCode.OK)
                 {
-                    new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, "Upload failed for " + fileName, "RMailAPIHelper.cs", "UploadDocument", 47);
+                    new APILogger(logPath, logLevel).Log(APILogLevels.ERROR, "Upload failed for " + fileName, "RMailAPIHelper.cs", "UploadDocument");
                     throw new Exception("The document " + fileName + " could not be uploaded.");
                 }
             }
@@ -58,7 +58,7 @@ namespace ObteTia.PInvokeRestAPI
         /// </summary>
         public RMailSendResponse SendToRMail(string token, RMailSendRequest request)
         {
-            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "SendToRMail is called", "RMailAPIHelper.cs", "SendToRMail", 60);
+            new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "SendToRMail is called", "RMailAPIHelper.cs", "SendToRMail");
             using (var client = new HttpClient { BaseAddress = new Uri(APICommonHelper.GetRMailLink()) })
             {
                 client.DefaultRequestHeaders.Accept.Clear();
@@ -66,7 +66,7 @@ namespace ObteTia.PInvokeRestAPI
                 client.DefaultRequestHeaders.Add("Authorization", "bearer " + token);
                 StringContent content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
                 var responseText = client.PostAsync(APIConstants.Endpoint.RMail.SendToRMail, content).Result.Content.ReadAsStringAsync().Result;
-                new APILogger(logPath, logLevel).Log(APILogLevels.DEBUG, "Response : " + responseText, "RMailAPIHelper.cs", "SendToRMail", 68);
+                new APILogger(logPath, logLevel).Log(APILogLevels.DEBUG, "Response : " + responseText, "RMailAPIHelper.cs", "SendToRMail");
                 return JsonConvert.DeserializeObject<RMailSendResponse>(responseText);
             }
         }

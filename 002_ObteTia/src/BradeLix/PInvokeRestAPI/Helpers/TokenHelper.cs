@@ -28,7 +28,7 @@ namespace BradeLix.PInvokeRestAPI.Helpers
                 Expires = DateTime.UtcNow.AddDays(1),
                 SigningCredentials = new SigningCredentials(
                         new SymmetricSecurityKey(key),
-                        "http://www.w3.org/2001/04/xmldsig-more#hmac-sha256"
+                        SecurityAlgorithms.HmacSha256Signature
                     )
             };
             var token = tokenHandler.CreateToken(tokenDescriptor);

@@ -76,7 +76,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
 
             if ((ServerType)(environment ?? ServerType.Production) == ServerType.Production)
             {
-                return "Prodcution";
+                return "Production";
             }
             else
             {

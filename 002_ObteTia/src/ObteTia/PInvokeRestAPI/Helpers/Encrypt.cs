@@ -11,7 +11,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
         static readonly byte[] IV = new byte[8] { 0x12, 0x34, 0x56, 0x78, 0x90, 0xAB, 0xCD, 0xEF };
         #endregion
         #region "Methods"
-        public static string Decrypt(string stringToDecrypt, string sEncryptionKey)
+        public static string Decrypt(string stringToDecrypt, string encryptionKey)
         {
             try
             {
@@ -19,7 +19,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 {
                     return null;
                 }
-                byte[] key = Encoding.UTF8.GetBytes(sEncryptionKey);
+                byte[] key = Encoding.UTF8.GetBytes(encryptionKey);
                 var objDesProvider = new DESCryptoServiceProvider();
                 byte[] encryptedBytes = Convert.FromBase64String(stringToDecrypt);
                 var ms = new MemoryStream();
@@ -38,9 +38,9 @@ namespace ObteTia.PInvokeRestAPI.Helpers
         /// Encrypt the Token
         /// </summary>
         /// <param name="stringToEncrypt"></param>
-        /// <param name="SEncryptionKey"></param>
+        /// <param name="encryptionKey"></param>
         /// <returns></returns>
-        public static string EncryptQueryString(string stringToEncrypt, string SEncryptionKey)
+        public static string EncryptQueryString(string stringToEncrypt, string encryptionKey)
         {
             try
             {
@@ -48,7 +48,7 @@ namespace ObteTia.PInvokeRestAPI.Helpers
                 {
                     return null;
                 }
-                byte[] key = Encoding.UTF8.GetBytes(SEncryptionKey);
+                byte[] key = Encoding.UTF8.GetBytes(encryptionKey);
 
                 var objDesProvider = new DESCryptoServiceProvider();
                 byte[] inputData = Encoding.UTF8.GetBytes(stringToEncrypt);

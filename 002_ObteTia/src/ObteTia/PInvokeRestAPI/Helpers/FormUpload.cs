@@ -71,16 +71,16 @@ namespace ObteTia.PInvokeRestAPI.Helpers
         {
             new APILogger(logPath, logLevel).Log(APILogLevels.TRACE, "Executing GetMultipartFormData method");
             Stream formDataStream = new MemoryStream();
-            bool needsCLRF = false;
+            bool needsCRLF = false;
 
             foreach (var param in postParameters)
             {
                 // Add a CRLF between parameters so that multiple parameters can be added.
                 // Skip it on the first parameter, add it to subsequent parameters.
-                if (needsCLRF)
+                if (needsCRLF)
                     formDataStream.Write(encoding.GetBytes("\r\n"), 0, encoding.GetByteCount("\r\n"));
 
-                needsCLRF = true;
+                needsCRLF = true;
 
                 if (param.Value is FileParameter)
                 {

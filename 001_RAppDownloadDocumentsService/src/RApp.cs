@@ -261,14 +261,6 @@ namespace RAppDownloadDocumentsService
 
                 var logFilePath = Path.Combine(logFolderPath, "RAppService.txt");
 
-                var versionedPath = string.Format(
-                                                    "{0}.{1}-{2}-{3}.txt",
-                                                    Path.Combine(Path.GetDirectoryName(logFilePath), Path.GetFileNameWithoutExtension(logFilePath)),
-                                                    DateTime.Now.Year,
-                                                    DateTime.Now.Month,
-                                                    DateTime.Now.Day
-                                                  );
-
                 if (!Directory.Exists(Path.GetDirectoryName(logFilePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(logFilePath));
@@ -287,7 +279,7 @@ namespace RAppDownloadDocumentsService
                 var timeStamp = DateTime.Now;
                 var processId = Process.GetCurrentProcess().Id;
 
-                using (StreamWriter writer = new StreamWriter($"{logFilePath}", append: true))
+                using (StreamWriter writer = new StreamWriter(logFilePath, append: true))
                 {
                     writer.WriteLine(
                         "{0} [{10}] [{1}-{2}-{3} {4}:{5}:{6}] <{7} {8}>: {9}",
@@ -338,28 +330,28 @@ namespace RAppDownloadDocumentsService
         /// </summary>
         private void CalculateFrequencyTimer(int frequency)
         {
-            int oneHourMiliSeconds = 60 * 60 * 1000;
+            int oneHourMilliseconds = 60 * 60 * 1000;
             double interval = 0.0;
 
             if (frequency == 6)
             {
-                interval = oneHourMiliSeconds * 6;//6 hour
+                interval = oneHourMilliseconds * 6;//6 hour
             }
             else if (frequency == 12)
             {
-                interval = oneHourMiliSeconds * 12;//12 hour
+                interval = oneHourMilliseconds * 12;//12 hour
             }
             else if (frequency == 24)
             {
-                interval = oneHourMiliSeconds * 24;//24 hour
+                interval = oneHourMilliseconds * 24;//24 hour
             }
             else if (frequency == 168)
             {
-                interval = oneHourMiliSeconds * 24 * 7;//7 days
+                interval = oneHourMilliseconds * 24 * 7;//7 days
             }
             else if (frequency == 720)
             {
-                interval = oneHourMiliSeconds * 24;//24 hour
+                interval = oneHourMilliseconds * 24;//24 hour
                 //For one month-
                 // if current date is 1st day of the month then only consider to get the result else skip to next day service calling
             }
@@ -772,9 +764,9 @@ namespace RAppDownloadDocumentsService
                         // bool.ToString yields "True" or "False", so the path ends in
                         // ".../<email>/True" or ".../<email>/False".
                         var response = client.GetAsync(APIConstants.Endpoint.RSign.Storage.GetUserStorageSettings + userEmailAddress + "/" + isCount.ToString()).Result;
-                        APIResponseStorageSettings special = JsonConvert.DeserializeObject<APIResponseStorageSettings>(new StreamReader(response.Content.ReadAsStreamAsync().Result).ReadToEnd());
-                        special.StatusCode = response.StatusCode;
-                        return special;
+                        APIResponseStorageSettings storageSettingResponse = JsonConvert.DeserializeObject<APIResponseStorageSettings>(new StreamReader(response.Content.ReadAsStreamAsync().Result).ReadToEnd());
+                        storageSettingResponse.StatusCode = response.StatusCode;
+                        return storageSettingResponse;
                     }
                 }
                 catch (Exception e)
@@ -811,9 +803,9 @@ namespace RAppDownloadDocumentsService
                     client.DefaultRequestHeaders.Add("AuthToken", userToken);
 
                     var response = client.GetAsync(APIConstants.Endpoint.RSign.Storage.DownloadFinalSignedDocuments + email).Result;
-                    APIResponseDownloadFinalSignedContracts special = JsonConvert.DeserializeObject<APIResponseDownloadFinalSignedContracts>(new StreamReader(response.Content.ReadAsStreamAsync().Result).ReadToEnd());
-                    special.StatusCode = response.StatusCode;
-                    return special;
+                    APIResponseDownloadFinalSignedContracts signedDocuments = JsonConvert.DeserializeObject<APIResponseDownloadFinalSignedContracts>(new StreamReader(response.Content.ReadAsStreamAsync().Result).ReadToEnd());
+                    signedDocuments.StatusCode = response.StatusCode;
+                    return signedDocuments;
                 }
             }
             catch (Exception e)
@@ -840,17 +832,17 @@ namespace RAppDownloadDocumentsService
             {
                 using (var client = new HttpClient())
                 {
-                    APIRequestDownloadFinalEnvelope downloadSigner = new APIRequestDownloadFinalEnvelope();
+                    APIRequestDownloadFinalEnvelope downloadRequest = new APIRequestDownloadFinalEnvelope();
 
-                    downloadSigner.dtEnvelopeId = dtEnvelopeId;
-                    downloadSigner.Email = email;
+                    downloadRequest.dtEnvelopeId = dtEnvelopeId;
+                    downloadRequest.Email = email;
 
                     client.BaseAddress = new Uri(GetRSignLink());
                     client.DefaultRequestHeaders.Accept.Clear();
                     client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("AuthToken", userToken);
 
-                    var content = new StringContent(JsonConvert.SerializeObject(downloadSigner), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(downloadRequest), Encoding.UTF8, "application/json");
 
                     string apiUrl = APIConstants.Endpoint.RSign.Storage.SaveDownloadDocumentsInfo;
                     var response = client.PostAsync(apiUrl, content).Result;
@@ -879,7 +871,6 @@ namespace RAppDownloadDocumentsService
         {
             try
             {
-                HttpResponseMessage response = new HttpResponseMessage();
                 using var httpClient = new HttpClient
                 {
                     BaseAddress = new Uri(GetRCSLink())
@@ -888,9 +879,8 @@ namespace RAppDownloadDocumentsService
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 httpClient.DefaultRequestHeaders.Add("Authorization", tokenType + " " + token);
                 var requestResponse = httpClient.GetAsync(APIConstants.Endpoint.RCS.RSignUserInfo).Result;
-                var responseJSON = (dynamic)JsonConvert.DeserializeObject(requestResponse.Content.ReadAsStringAsync().Result);
-                UserInfoResponse userResponse = JsonConvert.DeserializeObject<UserInfoResponse>(responseJSON.ToString());
-                return userResponse;
+                var responseJSON = JsonConvert.DeserializeObject(requestResponse.Content.ReadAsStringAsync().Result);
+                return JsonConvert.DeserializeObject<UserInfoResponse>(responseJSON.ToString());
 
             }
             catch (Exception ex)
@@ -961,8 +951,7 @@ namespace RAppDownloadDocumentsService
 
                 if (File.Exists(pathToRAppConfig))
                 {
-                    string RAppConfigJson = "";
-                    RAppConfigJson = File.ReadAllText(pathToRAppConfig);
+                    string RAppConfigJson = File.ReadAllText(pathToRAppConfig);
                     userConfigData = JsonConvert.DeserializeObject<UserConfigData>(RAppConfigJson);
                     if (userConfigData != null)
                     {

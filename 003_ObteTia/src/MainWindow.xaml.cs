@@ -409,7 +409,7 @@ namespace ObteTia
             //ViewNotifications
             ViewNotifications = new ViewNotifications();
 
-            App.Logger.Log(LogLevels.TRACE, String.Format("FileQueue {0}", App.FileQueue.Count), "Main.xaml.cs", "MainWindow_Initialized");
+            App.Logger.Log(LogLevels.TRACE, String.Format("FileQueue {0}", App.FileQueue.Count), "MainWindow.xaml.cs", "MainWindow_Initialized");
 
             if (!result)
             {
@@ -1775,7 +1775,7 @@ namespace ObteTia
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "UpdateUserDefaultSeetings", "mainwindow");
+                App.Logger.Log(LogLevels.ERROR, ex, "MainWindow.xaml.cs", "UpdateUserDefaultSeetings");
             }
         }
 
@@ -1794,12 +1794,12 @@ namespace ObteTia
                 {
                     Directory.CreateDirectory(defaultPath);
                 }
-                App.Logger.Log(LogLevels.TRACE, $"Directory is created:" + defaultPath, "CreateDefaultLocalStorageDirectory", "mainwindow");
+                App.Logger.Log(LogLevels.TRACE, $"Directory is created:" + defaultPath, "MainWindow.xaml.cs", "CreateDefaultLocalStorageDirectory");
             }
             catch (Exception ex)
             {
 
-                App.Logger.Log(LogLevels.ERROR, $"Directory is not created and error message is:" + ex?.ToString(), "CreateDefaultLocalStorageDirectory", "mainwindow");
+                App.Logger.Log(LogLevels.ERROR, $"Directory is not created and error message is:" + ex?.ToString(), "MainWindow.xaml.cs", "CreateDefaultLocalStorageDirectory");
 
             }
 

@@ -78,7 +78,7 @@ namespace ObteTia.Helpers
                 }
                 else
                 {
-                    App.Logger.Log(LogLevels.WARNING, "url is null", "CommonHelper.cs", "LaunchBrowser", 447);
+                    App.Logger.Log(LogLevels.WARNING, "url is null", "CommonHelper.cs", "LaunchBrowser");
                 }                    
             }
         }
@@ -117,10 +117,10 @@ namespace ObteTia.Helpers
                 // The config file sits in the machine-wide application data folder, so it is
                 // shared by every Windows user on the machine.
                 String fileLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "RAppConfig.json");
-                App.Logger.Log(LogLevels.TRACE, "CreateConfigJsonFile is called", "CreateConfigJsonFile is called", "CommonHelper", 99);
+                App.Logger.Log(LogLevels.TRACE, "CreateConfigJsonFile is called", "CommonHelper.cs", "CreateConfigJsonFile");
                 if (File.Exists(fileLocation))
                 {
-                    App.Logger.Log(LogLevels.TRACE, "File is exists", "WriteDataIntoApplicationData", "CommonHelper", 102);
+                    App.Logger.Log(LogLevels.TRACE, "File is exists", "CommonHelper.cs", "CreateConfigJsonFile");
                     WriteDataIntoApplicationData(fileLocation);
                 }
                 else
@@ -132,15 +132,15 @@ namespace ObteTia.Helpers
                         sw.WriteLine("");
                     }
 
-                    App.Logger.Log(LogLevels.TRACE, "File is not exists", "CreateConfigJsonFile", "CommonHelper", 111);
+                    App.Logger.Log(LogLevels.TRACE, "File is not exists", "CommonHelper.cs", "CreateConfigJsonFile");
                     WriteDataIntoApplicationData(fileLocation);
                 }
 
-                App.Logger.Log(LogLevels.TRACE, "CreateConfigJsonFile is completed", "CreateConfigJsonFile", "CommonHelper", 114);
+                App.Logger.Log(LogLevels.TRACE, "CreateConfigJsonFile is completed", "CommonHelper.cs", "CreateConfigJsonFile");
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.TRACE, ex, "CreateConfigJsonFile", "CommonHelper", 118);
+                App.Logger.Log(LogLevels.TRACE, ex, "CommonHelper.cs", "CreateConfigJsonFile");
             }
         }
 
@@ -152,7 +152,7 @@ namespace ObteTia.Helpers
         {
             try
             {
-                App.Logger.Log(LogLevels.TRACE, "WriteDataIntoApplicationData is called", "WriteDataIntoApplicationData is called", "CommonHelper", 125);
+                App.Logger.Log(LogLevels.TRACE, "WriteDataIntoApplicationData is called", "CommonHelper.cs", "WriteDataIntoApplicationData");
                 Models.UserConfigData userConfigData = new Models.UserConfigData();
                 // Only Production (0) and Staging (1) are mapped. Any other ServerType leaves
                 // Server at its default value.
@@ -175,11 +175,11 @@ namespace ObteTia.Helpers
                     sw.WriteLine(json);
                 }
 
-                App.Logger.Log(LogLevels.TRACE, "WriteDataIntoApplicationData is completed", "WriteDataIntoApplicationData", "CommonHelper", 137);
+                App.Logger.Log(LogLevels.TRACE, "WriteDataIntoApplicationData is completed", "CommonHelper.cs", "WriteDataIntoApplicationData");
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.TRACE, ex, "WriteDataIntoApplicationData", "CommonHelper", 141);
+                App.Logger.Log(LogLevels.TRACE, ex, "CommonHelper.cs", "WriteDataIntoApplicationData");
             }
         }
 
@@ -193,7 +193,7 @@ namespace ObteTia.Helpers
             {
                 target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),"RAppConfig.json");
 
-                App.Logger.Log(LogLevels.TRACE, "RemoveDataFromApplicationData is called", "RemoveDataFromApplicationData is called", "CommonHelper", 150);
+                App.Logger.Log(LogLevels.TRACE, "RemoveDataFromApplicationData is called", "CommonHelper.cs", "RemoveDataFromApplicationData");
                 if (File.Exists(target))
                 {
                     // On sign-out the file is emptied rather than deleted, so the path stays in
@@ -201,7 +201,7 @@ namespace ObteTia.Helpers
                     File.WriteAllText(target, string.Empty);
                 }
 
-                App.Logger.Log(LogLevels.TRACE, "RemoveDataFromApplicationData is called and File is deleted", "RemoveDataFromApplicationData is called", "CommonHelper", 156);
+                App.Logger.Log(LogLevels.TRACE, "RemoveDataFromApplicationData is called and File is deleted", "CommonHelper.cs", "RemoveDataFromApplicationData");
             }
             catch (Exception)
             {
@@ -240,7 +240,7 @@ namespace ObteTia.Helpers
                 
                 String fileLocation = Path.Combine(folderPath, Constants.NotificationFileType.RSign);
 
-                App.Logger.Log(LogLevels.TRACE, "WriteRSignJsonData is called", "WriteRSignJsonData is called", "CommonHelper", 184);
+                App.Logger.Log(LogLevels.TRACE, "WriteRSignJsonData is called", "CommonHelper.cs", "WriteRSignJsonData");
                 string json = string.Empty;
                 List<RAppNotificationEvents> existingJson = new List<RAppNotificationEvents>();
                 if (!File.Exists(fileLocation))
@@ -286,11 +286,11 @@ namespace ObteTia.Helpers
                     sw.WriteLine(json);
                 }
 
-                App.Logger.Log(LogLevels.TRACE, "WriteRSignJsonData is completed", "WriteRSignJsonData", "CommonHelper", 215);
+                App.Logger.Log(LogLevels.TRACE, "WriteRSignJsonData is completed", "CommonHelper.cs", "WriteRSignJsonData");
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.TRACE, ex, "WriteRSignJsonData", "CommonHelper", 219);
+                App.Logger.Log(LogLevels.TRACE, ex, "CommonHelper.cs", "WriteRSignJsonData");
             }
         }
 
@@ -350,7 +350,7 @@ namespace ObteTia.Helpers
         {
             try
             {
-                App.Logger.Log(LogLevels.TRACE, "WriteRMailJsonData is called", "WriteRMailJsonData is called", "CommonHelper", 258);
+                App.Logger.Log(LogLevels.TRACE, "WriteRMailJsonData is called", "CommonHelper.cs", "WriteRMailJsonData");
                 var userValue = App.RegistryService.GetRegistryValue("UserValue");
                 var folderPath = Path.Combine(Constants.UserLocalPath.LocalFilePath, userValue);
                 if (!Directory.Exists(folderPath))
@@ -392,11 +392,11 @@ namespace ObteTia.Helpers
                 {
                     sw.WriteLine(json);
                 }
-                App.Logger.Log(LogLevels.TRACE, "WriteRMailJsonData is completed", "WriteRMailJsonData", "CommonHelper", 294);
+                App.Logger.Log(LogLevels.TRACE, "WriteRMailJsonData is completed", "CommonHelper.cs", "WriteRMailJsonData");
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.TRACE, ex, "WriteRMailJsonData", "CommonHelper", 298);
+                App.Logger.Log(LogLevels.TRACE, ex, "CommonHelper.cs", "WriteRMailJsonData");
             }
         }
 
@@ -408,7 +408,7 @@ namespace ObteTia.Helpers
         {
             try
             {
-                App.Logger.Log(LogLevels.TRACE, "WriteRDocsJsonData is called", "WriteRDocsJsonData is called", "CommonHelper", 305);
+                App.Logger.Log(LogLevels.TRACE, "WriteRDocsJsonData is called", "CommonHelper.cs", "WriteRDocsJsonData");
                 var userValue = App.RegistryService.GetRegistryValue("UserValue");
                 var folderPath = Path.Combine(Constants.UserLocalPath.LocalFilePath, userValue);
                 if (!Directory.Exists(folderPath))
@@ -449,11 +449,11 @@ namespace ObteTia.Helpers
                 {
                     sw.WriteLine(json);
                 }
-                App.Logger.Log(LogLevels.TRACE, "WriteRDocsJsonData is completed", "WriteRDocsJsonData", "CommonHelper", 337);
+                App.Logger.Log(LogLevels.TRACE, "WriteRDocsJsonData is completed", "CommonHelper.cs", "WriteRDocsJsonData");
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.TRACE, ex, "WriteRDocsJsonData", "CommonHelper", 341);
+                App.Logger.Log(LogLevels.TRACE, ex, "CommonHelper.cs", "WriteRDocsJsonData");
             }
         }
 
@@ -508,7 +508,7 @@ namespace ObteTia.Helpers
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRSignJsonData", 447);
+                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRSignJsonData");
                 return rsignNotificationEvents;
             }
         }
@@ -522,7 +522,7 @@ namespace ObteTia.Helpers
         {
             List<EventInfo> eventInfoList = new List<EventInfo>();
             List<EventInfo> returnNotificationContent = new List<EventInfo>();
-            App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is called", "ReadRMailJsonData is called", "CommonHelper", 397);
+            App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is called", "CommonHelper.cs", "ReadRMailJsonData");
             try
             {
                 var userValue = App.RegistryService.GetRegistryValue("UserValue");
@@ -561,19 +561,19 @@ namespace ObteTia.Helpers
                     else
                     {
                         returnNotificationContent = new List<EventInfo>();
-                        App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is completed", "ReadRMailJsonData is completed", "CommonHelper", 434);
+                        App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is completed", "CommonHelper.cs", "ReadRMailJsonData");
                         return returnNotificationContent;
                     }
                 }
                 else
                 {
-                    App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is completed", "ReadRMailJsonData is completed", "CommonHelper", 439);
+                    App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is completed", "CommonHelper.cs", "ReadRMailJsonData");
                     return eventInfoList;
                 }
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRMailJsonData", 447);
+                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRMailJsonData");
                 return eventInfoList;
             }
         }
@@ -587,7 +587,7 @@ namespace ObteTia.Helpers
         {
             List<RDocsEventInfo> eventInfoList = new List<RDocsEventInfo>();
             List<RDocsEventInfo> returnNotificationContent = new List<RDocsEventInfo>();
-            App.Logger.Log(LogLevels.TRACE, "ReadRDocsJsonData is called", "ReadRDocsJsonData is called", "CommonHelper", 453);
+            App.Logger.Log(LogLevels.TRACE, "ReadRDocsJsonData is called", "CommonHelper.cs", "ReadRDocsJsonData");
             try
             {
                 var userValue = App.RegistryService.GetRegistryValue("UserValue");
@@ -622,19 +622,19 @@ namespace ObteTia.Helpers
                     else
                     {
                         returnNotificationContent = new List<RDocsEventInfo>();
-                        App.Logger.Log(LogLevels.TRACE, "ReadRDocsJsonData is completed", "ReadRDocsJsonData is completed", "CommonHelper", 490);
+                        App.Logger.Log(LogLevels.TRACE, "ReadRDocsJsonData is completed", "CommonHelper.cs", "ReadRDocsJsonData");
                         return returnNotificationContent;
                     }
                 }
                 else
                 {
-                    App.Logger.Log(LogLevels.TRACE, "ReadRMailJsonData is completed", "ReadRMailJsonData is completed", "CommonHelper", 495);
+                    App.Logger.Log(LogLevels.TRACE, "ReadRDocsJsonData is completed", "CommonHelper.cs", "ReadRDocsJsonData");
                     return eventInfoList;
                 }
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRMailJsonData", 447);
+                App.Logger.Log(LogLevels.ERROR, ex, "CommonHelper.cs", "ReadRDocsJsonData");
                 return eventInfoList;
             }
         }

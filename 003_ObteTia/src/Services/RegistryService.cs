@@ -229,15 +229,15 @@ namespace ObteTia.Services
                                     }
                                     catch (Exception ex1)
                                     {
-                                        App.Logger.Log(LogLevels.TRACE, "Browser registry - fail to open or read key", "RegistryService.cs", "GetBrowserList", 114);
-                                        App.Logger.Log(LogLevels.TRACE, ex1, "RegistryService.cs", "GetBrowserList", 115);
+                                        App.Logger.Log(LogLevels.TRACE, "Browser registry - fail to open or read key", "RegistryService.cs", "GetBrowserList");
+                                        App.Logger.Log(LogLevels.TRACE, ex1, "RegistryService.cs", "GetBrowserList");
                                     }
                                 }
                             }
                             catch (Exception ex2)
                             {
-                                App.Logger.Log(LogLevels.WARNING, "Browser registry unexpected error", "RegistryService.cs", "GetBrowserList", 121);
-                                App.Logger.Log(LogLevels.WARNING, ex2, "RegistryService.cs", "GetBrowserList", 122);
+                                App.Logger.Log(LogLevels.WARNING, "Browser registry unexpected error", "RegistryService.cs", "GetBrowserList");
+                                App.Logger.Log(LogLevels.WARNING, ex2, "RegistryService.cs", "GetBrowserList");
                             }
                         }
                 }
@@ -262,8 +262,8 @@ namespace ObteTia.Services
                 }
                 catch(Exception edgeDetectEx)
                 {
-                    App.Logger.Log(LogLevels.TRACE, "Fail to detect MS Edge", "RegistryService.cs", "GetBrowserList", 141);
-                    App.Logger.Log(LogLevels.TRACE, edgeDetectEx, "RegistryService.cs", "GetBrowserList", 142);
+                    App.Logger.Log(LogLevels.TRACE, "Fail to detect MS Edge", "RegistryService.cs", "GetBrowserList");
+                    App.Logger.Log(LogLevels.TRACE, edgeDetectEx, "RegistryService.cs", "GetBrowserList");
                 }
 
                 // This is assigned before the empty check, so callers see an empty dictionary
@@ -273,7 +273,7 @@ namespace ObteTia.Services
                 //Check if no browsers were found
                 if (browserKeys == null || browserKeys.Count == 0)
                 {
-                    App.Logger.Log(LogLevels.ERROR, "No browsers found!!!!", "RegistryService.cs", "GetBrowserList", 149);
+                    App.Logger.Log(LogLevels.ERROR, "No browsers found!!!!", "RegistryService.cs", "GetBrowserList");
                     return;
                 }
 
@@ -352,13 +352,13 @@ namespace ObteTia.Services
                 }
 
                 if (InstalledBrowsers.Count == 0)
-                    App.Logger.Log(LogLevels.WARNING, "Cannot detect list of installed browsers", "RegistryService.cs", "GetBrowserList", 207);
+                    App.Logger.Log(LogLevels.WARNING, "Cannot detect list of installed browsers", "RegistryService.cs", "GetBrowserList");
 
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Detect browser unexpected error", "RegistryService.cs", "GetBrowserList", 212);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "GetBrowserList", 213);
+                App.Logger.Log(LogLevels.ERROR, "Detect browser unexpected error", "RegistryService.cs", "GetBrowserList");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "GetBrowserList");
             }
         }
 
@@ -469,7 +469,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveLocalMachineKeys()
         {
-            App.Logger.Log(LogLevels.DEBUG, "Machine Registry Saving", "RegistryService.cs", "SaveLocalMachineKeys", 345);
+            App.Logger.Log(LogLevels.DEBUG, "Machine Registry Saving", "RegistryService.cs", "SaveLocalMachineKeys");
             try
             {
                 using (RegistryKey localMachineData = Registry.LocalMachine.OpenSubKey(RegistryPath.HKLU_UninstallMinoZoPrintWow64,
@@ -487,8 +487,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveLocalMachineKeys", 359);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveLocalMachineKeys", 360);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveLocalMachineKeys");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveLocalMachineKeys");
             }
         }
 
@@ -497,7 +497,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserKeys()
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving", "RegistryService.cs", "SaveCurrentUserKeys", 365);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving", "RegistryService.cs", "SaveCurrentUserKeys");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -517,8 +517,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserKeys", 382);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserKeys", 383);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserKeys");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserKeys");
             }
         }
 
@@ -527,7 +527,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserKeysPrintOptions(int? action, bool show)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Print Options", "RegistryService.cs", "SaveCurrentUserKeysPrintOptions", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Print Options", "RegistryService.cs", "SaveCurrentUserKeysPrintOptions");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -546,8 +546,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserKeysPrintOptions", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserKeysPrintOptions", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserKeysPrintOptions");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserKeysPrintOptions");
             }
         }
 
@@ -556,7 +556,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserBrowserOption(string value)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Browser", "RegistryService.cs", "SaveCurrentUserBrowserOption", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Browser", "RegistryService.cs", "SaveCurrentUserBrowserOption");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -570,8 +570,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserBrowserOption", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserBrowserOption", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserBrowserOption");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserBrowserOption");
             }
         }
 
@@ -580,7 +580,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserServerSetting(ServerType server, string serverUrl = "")
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserBrowserOption", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserServerSetting");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -595,8 +595,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserServerSetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserServerSetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserServerSetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserServerSetting");
             }
         }
 
@@ -606,7 +606,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserNotificationEnabledSetting(bool notificationEnabled, String key)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -616,8 +616,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserNotificationEnabledSetting");
             }
         }
 
@@ -905,7 +905,7 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "GetBrowser", 462);
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "GetBrowser");
                 return null;
             }
         }
@@ -946,8 +946,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry value for pipe named failed to update.", "RegistryService.cs", "UpdatePipeName", 488);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "UpdatePipeName", 489);
+                App.Logger.Log(LogLevels.ERROR, "Registry value for pipe named failed to update.", "RegistryService.cs", "UpdatePipeName");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "UpdatePipeName");
             }
         }
 
@@ -968,7 +968,7 @@ namespace ObteTia.Services
                     if (maxFileSizeObject != null)
                     {
                         result = (long)Convert.ToUInt64(maxFileSizeObject);
-                        App.Logger.Log(LogLevels.DEBUG, string.Format("MaxFileSize obtained from registry. Value: {0}", result), "RegistryService.cs", "GetMaxFileSize", 508);
+                        App.Logger.Log(LogLevels.DEBUG, string.Format("MaxFileSize obtained from registry. Value: {0}", result), "RegistryService.cs", "GetMaxFileSize");
                         if (result < 1)
                         {
                             throw new ArgumentOutOfRangeException("MaxFileSize", result, "must not be less than 1");
@@ -979,8 +979,8 @@ namespace ObteTia.Services
             catch (Exception ex)
             {
                 result = Constants.Defaults.MaxFileSize;
-                App.Logger.Log(LogLevels.WARNING, ex, "RegistryService.cs", "GetMaxFileSize", 517);
-                App.Logger.Log(LogLevels.WARNING, string.Format("Exception while obtaining MaxFileSize from registry. Defaulting to: {0}", result), "RegistryService.cs", "GetMaxFileSize", 518);
+                App.Logger.Log(LogLevels.WARNING, ex, "RegistryService.cs", "GetMaxFileSize");
+                App.Logger.Log(LogLevels.WARNING, string.Format("Exception while obtaining MaxFileSize from registry. Defaulting to: {0}", result), "RegistryService.cs", "GetMaxFileSize");
             }
             return result;
         }
@@ -1046,7 +1046,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserLogSettings(string logPath, int? logLevel, int? logSaveOption)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User setting", "RegistryService.cs", "SaveCurrentUserKeys", 585);
+            App.Logger.Log(LogLevels.DEBUG, "Current User setting", "RegistryService.cs", "SaveCurrentUserLogSettings");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -1066,8 +1066,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserKeys", 600);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserKeys", 610);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserLogSettings");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserLogSettings");
             }
         }
 
@@ -1194,7 +1194,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserFrequencySetting(string value)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserFrequencySetting", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserFrequencySetting");
             try
             {
                 using (RegistryKey userData = Registry.LocalMachine.CreateSubKey(RegistryPath.HKLU_UninstallLocalMachineMinoZoPrint))
@@ -1204,8 +1204,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserFrequencySetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserFrequencySetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserFrequencySetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserFrequencySetting");
             }
         }
 
@@ -1214,7 +1214,7 @@ namespace ObteTia.Services
         /// </summary>
         internal void SaveSharedStorageUsernameSetting(string sharedStorageUsername)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStorageUsernameSetting", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStorageUsernameSetting");
             try
             {
                 using (RegistryKey userData = Registry.LocalMachine.CreateSubKey(RegistryPath.HKLU_UninstallLocalMachineMinoZoPrint))
@@ -1224,8 +1224,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStorageUsernameSetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStorageUsernameSetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStorageUsernameSetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStorageUsernameSetting");
             }
         }
 
@@ -1234,7 +1234,7 @@ namespace ObteTia.Services
         /// </summary>
         internal void SaveSharedStoragePasswordSetting(string sharedStoragePassword)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStoragePasswordSetting", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStoragePasswordSetting");
             try
             {
                 using (RegistryKey userData = Registry.LocalMachine.CreateSubKey(RegistryPath.HKLU_UninstallLocalMachineMinoZoPrint))
@@ -1244,8 +1244,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStoragePasswordSetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStoragePasswordSetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStoragePasswordSetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStoragePasswordSetting");
             }
         }
 
@@ -1254,7 +1254,7 @@ namespace ObteTia.Services
         /// </summary>
         internal void SaveSharedStoragePath(string storagePath)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStoragePath", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveSharedStoragePath");
             try
             {
                 using (RegistryKey userData = Registry.LocalMachine.CreateSubKey(RegistryPath.HKLU_UninstallLocalMachineMinoZoPrint))
@@ -1264,14 +1264,14 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStoragePath", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStoragePath", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveSharedStoragePath");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveSharedStoragePath");
             }
         }
 
         internal void SaveLocalStoragePath(string storagePath)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveLocalStoragePath", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveLocalStoragePath");
             try
             {
                 using (RegistryKey userData = Registry.LocalMachine.CreateSubKey(RegistryPath.HKLU_UninstallLocalMachineMinoZoPrint))
@@ -1281,8 +1281,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveLocalStoragePath", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveLocalStoragePath", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveLocalStoragePath");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveLocalStoragePath");
             }
         }
 
@@ -1417,7 +1417,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SaveCurrentUserRMailServerSetting(ServerType server, string serverUrl = "")
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserRMailServerSetting", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry Saving Server", "RegistryService.cs", "SaveCurrentUserRMailServerSetting");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -1428,8 +1428,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserRMailServerSetting", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserRMailServerSetting", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save...", "RegistryService.cs", "SaveCurrentUserRMailServerSetting");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SaveCurrentUserRMailServerSetting");
             }
         }
 
@@ -1438,7 +1438,7 @@ namespace ObteTia.Services
         /// </summary>
         public void SetCurrentTabItem(string value)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry SetCurrentTabItem", "RegistryService.cs", "SetCurrentTabItem", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry SetCurrentTabItem", "RegistryService.cs", "SetCurrentTabItem");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -1454,8 +1454,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save SetCurrentTabItem", "RegistryService.cs", "SetCurrentTabItem", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SetCurrentTabItem", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save SetCurrentTabItem", "RegistryService.cs", "SetCurrentTabItem");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SetCurrentTabItem");
             }
         }
 
@@ -1478,7 +1478,7 @@ namespace ObteTia.Services
 
         public void SetUserIdValue(Guid userId)
         {
-            App.Logger.Log(LogLevels.DEBUG, "Current User Registry SetUserIdValue", "RegistryService.cs", "SetUserIdValue", 388);
+            App.Logger.Log(LogLevels.DEBUG, "Current User Registry SetUserIdValue", "RegistryService.cs", "SetUserIdValue");
             try
             {
                 using (RegistryKey userData = Registry.CurrentUser.CreateSubKey(RegistryPath.HKCU_UninstallMinoZoPrint))
@@ -1494,8 +1494,8 @@ namespace ObteTia.Services
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save SetUserIdValue", "RegistryService.cs", "SetUserIdValue", 400);
-                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SetUserIdValue", 401);
+                App.Logger.Log(LogLevels.ERROR, "Registry Service failed to save SetUserIdValue", "RegistryService.cs", "SetUserIdValue");
+                App.Logger.Log(LogLevels.ERROR, ex, "RegistryService.cs", "SetUserIdValue");
             }
         }
 

@@ -208,7 +208,7 @@ namespace ObteTia.ViewModels
 
         public void GetTemplateDetails()
         {
-            App.Logger.Log(LogLevels.TRACE, "GetTemplateDetails is called", "PrepareOptions.cs", "GetTemplateDetails", 177);
+            App.Logger.Log(LogLevels.TRACE, "GetTemplateDetails is called", "PrepareOptions.cs", "GetTemplateDetails");
             try
             {
                 IsPrintEnabled = true;
@@ -263,7 +263,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "GetTemplateDetails", 214);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "GetTemplateDetails");
                 // After a load failure, DefaultPrepare disables Print and editing, so the screen
                 // cannot send half-loaded details.
                 DefaultPrepare();
@@ -301,7 +301,7 @@ namespace ObteTia.ViewModels
         /// </summary>
         public void SignInSequenceChange(object parameter)
         {
-            App.Logger.Log(LogLevels.TRACE, "SignInSequenceChange is called", "PrepareOptions.cs", "SignInSequenceChange", 240);
+            App.Logger.Log(LogLevels.TRACE, "SignInSequenceChange is called", "PrepareOptions.cs", "SignInSequenceChange");
             try
             {
                 if (SignInSequence)
@@ -345,7 +345,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "SignInSequenceChange", 277);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "SignInSequenceChange");
             }
 
         }
@@ -368,7 +368,7 @@ namespace ObteTia.ViewModels
         {
             IsPrintEnabled = false;
             IsBackEnabled = false;
-            App.Logger.Log(LogLevels.TRACE, string.Format("PrintDocumentFunc is called for {0}", SelectedTemplateID), "PrepareOptions.cs", "PrintDocumentFunc", 291);
+            App.Logger.Log(LogLevels.TRACE, string.Format("PrintDocumentFunc is called for {0}", SelectedTemplateID), "PrepareOptions.cs", "PrintDocumentFunc");
             try
             {
                 if (CheckSignerExists(Constants.RecipientTypes.Signer) == 0)
@@ -486,13 +486,13 @@ namespace ObteTia.ViewModels
                             var VersionString = GetAssemblyVersion();
 
                             var templatedataresponse = App.RSignAPIHelper.SendEnvelopeFromTemplateOrRule(templateDataRequest, TemplateType, VersionString);
-                            App.Logger.Log(LogLevels.TRACE, templatedataresponse.StatusCode.ToString(), "PrepareOption.cs", "PrintDocumentFunc", 389);
+                            App.Logger.Log(LogLevels.TRACE, templatedataresponse.StatusCode.ToString(), "PrepareOptions.cs", "PrintDocumentFunc");
 
                             if (templatedataresponse.StatusCode != HttpStatusCode.OK)
                             {
                                 message = string.IsNullOrEmpty(templatedataresponse.Message) ? "Error while sending the envelope." : templatedataresponse.Message;
                                 status = false;
-                                App.Logger.Log(LogLevels.ERROR, message, "PrepareOption.cs", "PrintDocumentFunc", 394);
+                                App.Logger.Log(LogLevels.ERROR, message, "PrepareOptions.cs", "PrintDocumentFunc");
                                 // Cancelling the token and then throwing turns a failed send into
                                 // a canceled task, so the final continuation, registered with
                                 // NotOnCanceled on the same token, is skipped and the confirmation
@@ -511,7 +511,7 @@ namespace ObteTia.ViewModels
                                 // argument.
                                 PrefillRecipient = templatedataresponse.RecipientList.FirstOrDefault(x => x.Type == "Prefill");
                                 message = string.Format("{0} Envelope code is {1}", templatedataresponse.Message, templatedataresponse.EnvelopeCode);
-                                App.Logger.Log(LogLevels.TRACE, message, "PrepareOption.cs", "PrintDocumentFunc", 407);
+                                App.Logger.Log(LogLevels.TRACE, message, "PrepareOptions.cs", "PrintDocumentFunc");
                                 // The log line above includes the envelope code; the confirmation
                                 // gets the server message and the code as two separate strings.
                                 message = templatedataresponse.Message;
@@ -596,27 +596,27 @@ namespace ObteTia.ViewModels
                 ProgressBarVisibilty = Visibility.Hidden;
                 IsPrintEnabled = false;
                 IsBackEnabled = true;
-                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "PrepareOption.cs", "PrintDocumentFunc", 465);
+                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "PrepareOptions.cs", "PrintDocumentFunc");
                 MessageBox.Show("Error while sending the envelope.", "Warning");
             }
         }
 
         private void BackTemplateFunc(string t)
         {
-            App.Logger.Log(LogLevels.TRACE, "BackTemplateFunc is called", "PrepareOptions.cs", "BackTemplateFunc", 471);
+            App.Logger.Log(LogLevels.TRACE, "BackTemplateFunc is called", "PrepareOptions.cs", "BackTemplateFunc");
             try
             {
                 BackTemplateEvent(TemplateType);
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "BackTemplateFunc", 478);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "BackTemplateFunc");
             }
         }
 
         private void AddRecipientFunc(string t)
         {
-            App.Logger.Log(LogLevels.TRACE, "AddRecipientFunc is called", "PrepareOptions.cs", "AddRecipientFunc", 483);
+            App.Logger.Log(LogLevels.TRACE, "AddRecipientFunc is called", "PrepareOptions.cs", "AddRecipientFunc");
             try
             {
                 int order = 1;
@@ -639,12 +639,12 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "AddRecipientFunc", 501);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "AddRecipientFunc");
             }
         }
         private void AddMeRecipientFunc(string param)
         {
-            App.Logger.Log(LogLevels.TRACE, "AddMeRecipientFunc is called", "PrepareOptions.cs", "AddMeRecipientFunc", 506);
+            App.Logger.Log(LogLevels.TRACE, "AddMeRecipientFunc is called", "PrepareOptions.cs", "AddMeRecipientFunc");
             try
             {
                 int order = 1;
@@ -666,13 +666,13 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "AddMeRecipientFunc", 526);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "AddMeRecipientFunc");
             }
         }
 
         private void DeleteRecipient(object item)
         {
-            App.Logger.Log(LogLevels.TRACE, "DeleteRecipient is called", "PrepareOptions.cs", "DeleteRecipient", 531);
+            App.Logger.Log(LogLevels.TRACE, "DeleteRecipient is called", "PrepareOptions.cs", "DeleteRecipient");
             try
             {
                 if (item == null)
@@ -691,7 +691,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "DeleteRecipient", 542);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "DeleteRecipient");
             }
         }
         private int CheckSignerExists(Guid RecipientType)
@@ -770,7 +770,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "FillTemplateRoles", 610);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "FillTemplateRoles");
                 return ucRoles;
             }
         }
@@ -801,7 +801,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "FillTemplateRoles", 637);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "FillTemplateRoles");
                 return ucRoles;
             }
         }
@@ -883,14 +883,14 @@ namespace ObteTia.ViewModels
                     var versionString = GetAssemblyVersion();
                     var sendtagsresponse = App.RSignAPIHelper.SendEnvelopeFromTags(sendtagsrequest, versionString);
 
-                    App.Logger.Log(LogLevels.ERROR, sendtagsresponse.StatusCode.ToString(), "PrepareOption.cs", "SendEnvelopesFromTags", 710);
+                    App.Logger.Log(LogLevels.ERROR, sendtagsresponse.StatusCode.ToString(), "PrepareOptions.cs", "SendEnvelopesFromTags");
                     // The tags response compares the status code with the integer 200, while the
                     // template path compares it with HttpStatusCode.OK.
                     if (sendtagsresponse.StatusCode != 200)
                     {
                         message = string.IsNullOrEmpty(sendtagsresponse.Message) ? "Error while sending the envelope." : sendtagsresponse.Message;
                         status = false;
-                        App.Logger.Log(LogLevels.ERROR, message, "PrepareOption.cs", "SendEnvelopesFromTags", 716);
+                        App.Logger.Log(LogLevels.ERROR, message, "PrepareOptions.cs", "SendEnvelopesFromTags");
                         tokenSendSource.Cancel();
 
                         if (token.IsCancellationRequested)
@@ -905,7 +905,7 @@ namespace ObteTia.ViewModels
                         // unlike the template response.
                         PrefillRecipient = sendtagsresponse.Data.RecipientList.FirstOrDefault(x => x.Type == "Prefill");
                         message = string.Format("{0} Envelope code is {1}", sendtagsresponse.Message, sendtagsresponse.Data.EnvelopeCode);
-                        App.Logger.Log(LogLevels.TRACE, message, "PrepareOption.cs", "SendEnvelopesFromTags", 729);
+                        App.Logger.Log(LogLevels.TRACE, message, "PrepareOptions.cs", "SendEnvelopesFromTags");
                         message = sendtagsresponse.Message;
                         secondMessage = "Envelope code is " + sendtagsresponse.Data.EnvelopeCode;
                     }
@@ -980,7 +980,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "FillTemplateRoles", 785);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "FillTemplateRolesForTags");
                 return ucRoles;
             }
         }
@@ -1005,7 +1005,7 @@ namespace ObteTia.ViewModels
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOption.cs", "GetListofControls", 808);
+                App.Logger.Log(LogLevels.ERROR, ex, "PrepareOptions.cs", "GetListofControls");
                 return apiControlRequestList;
             }
         }

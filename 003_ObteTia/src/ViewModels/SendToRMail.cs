@@ -142,7 +142,7 @@ namespace ObteTia.ViewModels
         /// </summary>
         public void LoadSendToRMail(object[] values, int tabIndex, bool isCopyMe)
         {
-            App.Logger.Log(LogLevels.TRACE, "LoadSendToRMail is called for tab " + tabIndex, "SendToRMail.cs", "LoadSendToRMail", 145);
+            App.Logger.Log(LogLevels.TRACE, "LoadSendToRMail is called for tab " + tabIndex, "SendToRMail.cs", "LoadSendToRMail");
             FileInfo = values[0] as ObservableCollection<FileDetails>;
             Options = values[1];
             Password = values[2] as string ?? string.Empty;
@@ -169,7 +169,7 @@ namespace ObteTia.ViewModels
         /// </summary>
         private void SendFunc(string parameter)
         {
-            App.Logger.Log(LogLevels.TRACE, "SendFunc is called", "SendToRMail.cs", "SendFunc", 172);
+            App.Logger.Log(LogLevels.TRACE, "SendFunc is called", "SendToRMail.cs", "SendFunc");
             var to = Addresses(To);
             var cc = Addresses(Cc);
             var bcc = Addresses(Bcc);
@@ -223,12 +223,12 @@ namespace ObteTia.ViewModels
                     {
                         secondMessage = "Message id is " + response.ResultContent?.MessageId;
                     }
-                    App.Logger.Log(status ? LogLevels.TRACE : LogLevels.ERROR, message, "SendToRMail.cs", "SendFunc", 226);
+                    App.Logger.Log(status ? LogLevels.TRACE : LogLevels.ERROR, message, "SendToRMail.cs", "SendFunc");
                 }
                 catch (Exception ex)
                 {
                     message = "Error while sending the message. " + ex.Message;
-                    App.Logger.Log(LogLevels.ERROR, ex, "SendToRMail.cs", "SendFunc", 231);
+                    App.Logger.Log(LogLevels.ERROR, ex, "SendToRMail.cs", "SendFunc");
                 }
             }).ContinueWith(_ =>
             {

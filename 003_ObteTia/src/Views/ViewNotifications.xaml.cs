@@ -52,7 +52,7 @@ namespace ObteTia.Views
                 {
                     url = string.Format("{0}Account/RSignOpenEnvelopeDetails?ru={1}&rpk={2}&KeyCode={3}&KeyId={4}&X-appName={5}&X-clientId={6}", webconsoleUrl, HttpUtility.UrlEncode(App.RegistryService.UserEmail), App.RegistryService.GetEncryptedToken(), displayCode, envelopeid, "RSign", RSignDesktopClientId);
                 }
-                App.Logger.Log(LogLevels.TRACE, string.Format("RSign RSignOpenEnvelopeDetails url is generated"), "ViewNotifications.cs", "NavigateToRSign_Click", 44);
+                App.Logger.Log(LogLevels.TRACE, string.Format("RSign RSignOpenEnvelopeDetails url is generated"), "ViewNotifications.xaml.cs", "NavigateToRSign_Click");
                 if (!string.IsNullOrWhiteSpace(url))
                 {
                     // The scheme check ignores case. Anything else, including a whitespace-only
@@ -67,12 +67,12 @@ namespace ObteTia.Views
                 }
 
                 MessageBox.Show("Invalid URL", "Error");
-                App.Logger.Log(LogLevels.ERROR, "Invalid URL", "ViewNotifications.cs", "NavigateToRSign_Click", 52);
+                App.Logger.Log(LogLevels.ERROR, "Invalid URL", "ViewNotifications.xaml.cs", "NavigateToRSign_Click");
             }
             catch (Exception ex)
             {
                 // Failures are logged only; the user sees no message.
-                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "ViewNotifications.cs", "NavigateToRSign_Click", 57);
+                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "ViewNotifications.xaml.cs", "NavigateToRSign_Click");
             }
         }
         
@@ -84,7 +84,7 @@ namespace ObteTia.Views
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "ViewNotifications.cs", "NavigateToRDocs", 69);
+                App.Logger.Log(LogLevels.ERROR, ex.ToString(), "ViewNotifications.xaml.cs", "NavigateToRDocs");
             }
         }
 
@@ -127,7 +127,7 @@ namespace ObteTia.Views
             }
             catch (Exception ex)
             {
-                App.Logger.Log(LogLevels.ERROR, ex, "SettingsWindow.xaml.cs", "NotificationTabControl_SelectionChanged", 104);
+                App.Logger.Log(LogLevels.ERROR, ex, "ViewNotifications.xaml.cs", "NotificationTabControl_SelectionChanged");
             }
         }
     }

@@ -98,10 +98,10 @@ namespace ObteTia
                 RegistryService.SeedGuid = Guid.NewGuid().ToString();
                 RegistryService.SetRegistryKeyVal("Guid", RegistryService.SeedGuid);
             }
-            RCSApiHelper = new RCSAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
-            RSignAPIHelper = new RSignAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
-            RDocsAPIHelper = new RDocsAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
-            RMailAPIHelper = new RMailAPIHelper(logPath, (APILogLevels)(int)RegistryService.LoggerLevel);
+            RCSApiHelper = new RCSAPIHelper(logPath, (APILogLevels)RegistryService.LoggerLevel);
+            RSignAPIHelper = new RSignAPIHelper(logPath, (APILogLevels)RegistryService.LoggerLevel);
+            RDocsAPIHelper = new RDocsAPIHelper(logPath, (APILogLevels)RegistryService.LoggerLevel);
+            RMailAPIHelper = new RMailAPIHelper(logPath, (APILogLevels)RegistryService.LoggerLevel);
             MinoZoResource = (ResourceDictionary)LoadComponent(new Uri("/ObteTia;component/src/Resources/MinoZoResource.xaml", UriKind.Relative));
             MinoZoResource["TrayIconName"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Convert.ToString(MinoZoResource["TrayIconName"]));
             // The window is only hidden, never closed, so the program runs until Quit calls Shutdown.

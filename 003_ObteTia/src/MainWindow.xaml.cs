@@ -441,15 +441,14 @@ namespace ObteTia
                 _AppLaunch = false;
                 // FindWindow matches any top-level window with exactly this title, including the
                 // duplicate-file MessageBox; only the first match per title is closed, and only
-                // when this process owns it. 0x0010 equals WM_CLOSE (16), which asks the window
-                // to close.
+                // when this process owns it. WM_CLOSE asks the window to close.
                 IntPtr POpenWindow = FindWindow(null, "Warning");
                 IntPtr COpenWindow = FindWindow(null, "Confirmation");
                 uint processId = (uint)Process.GetCurrentProcess().Id;
                 if (POpenWindow != IntPtr.Zero && GetWindowThreadProcessId(POpenWindow, out uint pOwnerId) != 0 && pOwnerId == processId)
-                    SendMessage(POpenWindow, 0x0010, IntPtr.Zero, IntPtr.Zero);
+                    SendMessage(POpenWindow, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
                 if (COpenWindow != IntPtr.Zero && GetWindowThreadProcessId(COpenWindow, out uint cOwnerId) != 0 && cOwnerId == processId)
-                    SendMessage(COpenWindow, 0x0010, IntPtr.Zero, IntPtr.Zero);
+                    SendMessage(COpenWindow, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
             }));
             // Runs at once, while the hide above is still queued on the dispatcher.
             App.TrayIcon.Visible = true;
@@ -506,7 +505,7 @@ namespace ObteTia
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     ShowContextMenu();
-                }), new object[0]);
+                }));
             }
 
             showContextMenuTimer.Stop();
@@ -576,7 +575,7 @@ namespace ObteTia
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     SignIn();
-                }), new object[0]);
+                }));
             }
 
             else if (e.ClickedItem.Tag.ToString() == "Quit")
@@ -635,7 +634,7 @@ namespace ObteTia
                 App.TrayIcon.ShowBalloonTip(3000, Convert.ToString(App.MinoZoResource["Notification_Idle_Title"]), Convert.ToString(App.MinoZoResource["Notification_DisConnected"]), WinFormsClasses.ToolTipIcon.Info);
                 IsSignedInSuccess = false;
                 MinimizeToTray();
-                IsSettingsWindowOpen("Settings");
+                CloseSettingsWindow("Settings");
                 ShowLogIn();
             }
             else if (eventArgs.ClickedItem.Tag.ToString() == "MyActionItems")
@@ -839,9 +838,9 @@ namespace ObteTia
                     {
                         lock (App.FileQueue)
                         {
-                            foreach (var gg in response)
+                            foreach (var file in response)
                             {
-                                App.FileQueue.Add(gg);
+                                App.FileQueue.Add(file);
                             }
                         }
                     }
@@ -898,8 +897,8 @@ namespace ObteTia
             // Does nothing once a sign-in has succeeded in this session.
             if (!IsSignedInSuccess)
             {
-                App.Logger.Log(LogLevels.TRACE, string.Format("SignIn entry"), "MainWindow.xaml.cs", "SignIn");
-                App.Logger.Log(LogLevels.DEBUG, string.Format("Bring AuthWindow to Focus"), "MainWindow.xaml.cs", "SignIn");
+                App.Logger.Log(LogLevels.TRACE, "SignIn entry", "MainWindow.xaml.cs", "SignIn");
+                App.Logger.Log(LogLevels.DEBUG, "Bring AuthWindow to Focus", "MainWindow.xaml.cs", "SignIn");
 
                 LoginWindow.Username = "";
                 LoginWindow.Password = LoginWindow.PasswordText = "";
@@ -952,9 +951,9 @@ namespace ObteTia
                         // A file is a duplicate when a listed file has the same name ignoring
                         // case, e.g. "Report.PDF" against "report.pdf". Duplicates are dropped,
                         // not listed twice.
-                        var dd = PrintOptions.FileInfo.Where(f => f.FileName.ToLower() == files[i].OriginalName.ToLower()).ToList().Count > 0;
+                        var isDuplicate = PrintOptions.FileInfo.Where(f => f.FileName.ToLower() == files[i].OriginalName.ToLower()).ToList().Count > 0;
 
-                        if (dd == false)
+                        if (isDuplicate == false)
                         {
                             // This method is also reached from the pipe thread, so adding to the
                             // bound collection is marshalled to the UI thread. Invoke is
@@ -1353,13 +1352,13 @@ namespace ObteTia
                 string adUrl = $"{endUri}Account/{actionName}?" + "ru=" + HttpUtility.UrlEncode(email) + "&rpk=" + token;
 
                 string responseData = String.Empty;
-                var httpResult = (HttpWebRequest)WebRequest.Create(adUrl);
+                var request = (HttpWebRequest)WebRequest.Create(adUrl);
 
                 // Accepts a gzip-compressed response. Returns the raw body, or an empty string on
                 // any error, including a non-success status, for which GetResponse throws.
-                httpResult.AutomaticDecompression = System.Net.DecompressionMethods.GZip;
+                request.AutomaticDecompression = System.Net.DecompressionMethods.GZip;
                 
-                using (HttpWebResponse response = (HttpWebResponse)httpResult.GetResponse())
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
                     using (Stream stream = response.GetResponseStream())
                     {
@@ -1666,20 +1665,17 @@ namespace ObteTia
         {
             // The RSign index arrives as an int and is passed on as text, like the RMail and RDocs
             // indexes.
-            var value2 = Convert.ToString(value);
-            CommonLoadAllNotificationEvents(value2, value1);
+            CommonLoadAllNotificationEvents(Convert.ToString(value), value1);
         }
 
         private void wnd_DismissRMailNotificationEventEvent(string value,int value1)
         {
-            var value2 = Convert.ToString(value);
-            CommonLoadAllNotificationEvents(value2, value1);
+            CommonLoadAllNotificationEvents(value, value1);
         }
 
         private void wnd_DismissRDocsNotificationEvent(string value,int value1)
         {
-            var value2 = Convert.ToString(value);
-            CommonLoadAllNotificationEvents(value2, value1);
+            CommonLoadAllNotificationEvents(value, value1);
         }
 
         private void CommonLoadAllNotificationEvents(string value,int value1)
@@ -1818,7 +1814,7 @@ namespace ObteTia
 
         }
 
-        private void IsSettingsWindowOpen(string title)
+        private void CloseSettingsWindow(string title)
         {
             // Matches by exact title. ToList copies the matches before closing, because closing
             // removes windows from Application.Windows.

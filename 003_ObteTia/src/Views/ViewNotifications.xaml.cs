@@ -52,7 +52,7 @@ namespace ObteTia.Views
                 {
                     url = string.Format("{0}Account/RSignOpenEnvelopeDetails?ru={1}&rpk={2}&KeyCode={3}&KeyId={4}&X-appName={5}&X-clientId={6}", webconsoleUrl, HttpUtility.UrlEncode(App.RegistryService.UserEmail), App.RegistryService.GetEncryptedToken(), displayCode, envelopeid, "RSign", RSignDesktopClientId);
                 }
-                App.Logger.Log(LogLevels.TRACE, string.Format("RSign RSignOpenEnvelopeDetails url is generated"), "ViewNotifications.xaml.cs", "NavigateToRSign_Click");
+                App.Logger.Log(LogLevels.TRACE, "RSign RSignOpenEnvelopeDetails url is generated", "ViewNotifications.xaml.cs", "NavigateToRSign_Click");
                 if (!string.IsNullOrWhiteSpace(url))
                 {
                     // The scheme check ignores case. Anything else, including a whitespace-only

@@ -41,10 +41,8 @@ namespace ObteTia.Helpers
         /// <returns>valid or not</returns>
         public static bool IsEmail(string email)
         {
-            bool result = false;
             // A null address returns false instead of throwing inside Regex.IsMatch.
-            result = email != null && Regex.IsMatch(email, MatchEmailPattern);
-            return result;
+            return email != null && Regex.IsMatch(email, MatchEmailPattern);
         }
 
         /// <summary>
@@ -316,28 +314,28 @@ namespace ObteTia.Helpers
         /// <returns></returns>
         private static List<RAppNotificationEvents> RemoveSigningRequestNotifications(List<RAppNotificationEvents> existingJsonList)
         {
-            var newNotificationJsonList = new List<int>();
+            var supersededEventIds = new List<int>();
             foreach (var item in existingJsonList)
             {
                 if (item.NotificationTypeCode == "EnvelopeTerminated" || item.NotificationTypeCode == "EnvelopeCancelled")
                 {
                     // A terminated or cancelled envelope supersedes every SigningRequest for that
                     // envelope, whatever the recipient.
-                    newNotificationJsonList.AddRange(existingJsonList.Where(n => n.EnvelopeId == item.EnvelopeId && n.NotificationTypeCode == "SigningRequest").Select(n => n.EnvelopeEventId));
+                    supersededEventIds.AddRange(existingJsonList.Where(n => n.EnvelopeId == item.EnvelopeId && n.NotificationTypeCode == "SigningRequest").Select(n => n.EnvelopeEventId));
                 }
                 if (item.NotificationTypeCode == "SigningCompleted")
                 {
                     // A completed signing supersedes only the SigningRequest sent to the same
                     // recipient on the same envelope. Other recipients' requests stay.
-                    newNotificationJsonList.AddRange(existingJsonList.Where(n => n.EnvelopeId == item.EnvelopeId && n.RecipientId == item.RecipientId && n.NotificationTypeCode == "SigningRequest").Select(n => n.EnvelopeEventId));
+                    supersededEventIds.AddRange(existingJsonList.Where(n => n.EnvelopeId == item.EnvelopeId && n.RecipientId == item.RecipientId && n.NotificationTypeCode == "SigningRequest").Select(n => n.EnvelopeEventId));
                 }
             }
             // Ids may be collected more than once when several terminating events share an
             // envelope. Contains still works with duplicates; the filter is only skipped when
             // nothing was marked.
-            if (newNotificationJsonList.Count > 0)
+            if (supersededEventIds.Count > 0)
             {
-                existingJsonList = existingJsonList.Where(n => !newNotificationJsonList.Contains(n.EnvelopeEventId)).ToList();
+                existingJsonList = existingJsonList.Where(n => !supersededEventIds.Contains(n.EnvelopeEventId)).ToList();
             }
             return existingJsonList;
         }

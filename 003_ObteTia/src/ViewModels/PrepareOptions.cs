@@ -472,11 +472,11 @@ namespace ObteTia.ViewModels
                                 // Every file is read whole and Base64-encoded in memory on the
                                 // worker thread; a missing or locked file throws and is reported
                                 // through the generic catch below.
-                                var bytearray = Convert.ToBase64String(File.ReadAllBytes(fileItem.FilePath));
+                                var base64Data = Convert.ToBase64String(File.ReadAllBytes(fileItem.FilePath));
                                 apiEnvelopeDocumentRequestList.Add(new APIEnvelopeDocumentRequest
                                 {
                                     Name = fileItem.FileName,
-                                    DocumentBase64Data = bytearray,
+                                    DocumentBase64Data = base64Data,
                                     IsNewDocumentUpload =TemplateType != Constants.TemplateOrRuleType.Rule && TemplateType != Constants.TemplateOrRuleType.MasterRule,
                                     IsUploadBefore = false
                                 });
@@ -679,8 +679,8 @@ namespace ObteTia.ViewModels
                 {
                     throw new ArgumentNullException("item");
                 }
-                var array = item as TemplateRecipientList;
-                this.TemplateRoleBasicInfo.Remove(array);
+                var recipient = item as TemplateRecipientList;
+                this.TemplateRoleBasicInfo.Remove(recipient);
 
                 if (this.TemplateRoleBasicInfo.Count > 0)
                 {
@@ -872,11 +872,11 @@ namespace ObteTia.ViewModels
                     sendtagsrequest.IsSequence = sendtagsrequest.IsSequenceCheck;
                     foreach (var fileItem in FileInfo)
                     {
-                        var bytearray = Convert.ToBase64String(File.ReadAllBytes(fileItem.FilePath));
+                        var base64Data = Convert.ToBase64String(File.ReadAllBytes(fileItem.FilePath));
                         apiEnvelopeDocumentRequestList.Add(new APIEnvelopeDocumentRequest
                         {
                             Name = fileItem.FileName,
-                            DocumentBase64Data = bytearray
+                            DocumentBase64Data = base64Data
                         });
                     }
                     sendtagsrequest.Documents = apiEnvelopeDocumentRequestList;
@@ -1022,8 +1022,6 @@ namespace ObteTia.ViewModels
             {
                 var start = order.Min();
                 var length = order.Count;
-                var seq = Enumerable.Range(start, length).ToList();
-
                 // The range is as long as the list, so with duplicates some numbers must be
                 // missing; the range itself is not checked to start at 1.
                 var missing = Enumerable.Range(start, length).Except(order).ToList();

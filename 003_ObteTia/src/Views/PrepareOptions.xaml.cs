@@ -68,9 +68,9 @@ namespace ObteTia.Views
         private void NumericOnly(object sender, TextCompositionEventArgs e)
         {
             // Setting Handled discards the input, so any text containing a non-digit is rejected.
-            e.Handled = IsTextNumeric(e.Text);
+            e.Handled = ContainsNonDigit(e.Text);
         }
-        private static bool IsTextNumeric(string str)
+        private static bool ContainsNonDigit(string str)
         {
             var re = new Regex("[^0-9]");
             return re.IsMatch(str);

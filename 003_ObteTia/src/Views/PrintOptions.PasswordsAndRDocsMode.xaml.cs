@@ -26,18 +26,18 @@ namespace ObteTia.Views
                 // holds one passwordChar per character, so "abc" becomes three mask characters.
                 if (HidePassword.Visibility == Visibility.Visible)
                 {
-                    ((TextBox)inpUserPassword).Text = txtPassword;
+                    inpUserPassword.Text = txtPassword;
                     txtPassword1 = txtPassword;
                 }
                 else
                 {
                     // The masked text is kept in txtPassword1 so that HidePassword_Click can
                     // restore it later.
-                    txtPassword1 = ((TextBox)inpUserPassword).Text;
-                    ((TextBox)inpUserPassword).Text = ((TextBox)inpUserPassword).Text;
-                    ((TextBox)inpUserPassword).Text = new string(passwordChar, ((TextBox)inpUserPassword).Text.Length);
+                    txtPassword1 = inpUserPassword.Text;
+                    inpUserPassword.Text = inpUserPassword.Text;
+                    inpUserPassword.Text = new string(passwordChar, inpUserPassword.Text.Length);
                 }
-                ((TextBox)inpUserPassword).Select(((TextBox)inpUserPassword).Text.Length, 0);
+                inpUserPassword.Select(inpUserPassword.Text.Length, 0);
             }
         }
         /// <summary>
@@ -48,8 +48,8 @@ namespace ObteTia.Views
         {
             ShowPassword.Visibility = Visibility.Collapsed;
             HidePassword.Visibility = Visibility.Visible;
-            txtPassword1 = ((TextBox)inpUserPassword).Text;
-            ((TextBox)inpUserPassword).Text = txtPassword;
+            txtPassword1 = inpUserPassword.Text;
+            inpUserPassword.Text = txtPassword;
         }
         private void HidePassword_Click(object sender, RoutedEventArgs e)
         {
@@ -58,14 +58,14 @@ namespace ObteTia.Views
             // With no saved mask, the current text is masked instead, keeping its length.
             if (string.IsNullOrEmpty(txtPassword1))
             {
-                ((TextBox)inpUserPassword).Text = ((TextBox)inpUserPassword).Text;
+                inpUserPassword.Text = inpUserPassword.Text;
             }
             else
             {
-                ((TextBox)inpUserPassword).Text = txtPassword1;
+                inpUserPassword.Text = txtPassword1;
             }
-            ((TextBox)inpUserPassword).Text = new string(passwordChar, ((TextBox)inpUserPassword).Text.Length);
-            ((TextBox)inpUserPassword).Select(((TextBox)inpUserPassword).Text.Length, 0);
+            inpUserPassword.Text = new string(passwordChar, inpUserPassword.Text.Length);
+            inpUserPassword.Select(inpUserPassword.Text.Length, 0);
         }
 
         /// <summary>
@@ -75,8 +75,8 @@ namespace ObteTia.Views
         {
             ShowPasswordFileShare.Visibility = Visibility.Collapsed;
             HidePasswordFileShare.Visibility = Visibility.Visible;
-            txtPasswordFileShare1 = ((TextBox)inpUserPasswordFileShare).Text;
-            ((TextBox)inpUserPasswordFileShare).Text = txtPasswordFileShare;
+            txtPasswordFileShare1 = inpUserPasswordFileShare.Text;
+            inpUserPasswordFileShare.Text = txtPasswordFileShare;
         }
         private void HidePasswordFileShare_Click(object sender, RoutedEventArgs e)
         {
@@ -85,14 +85,14 @@ namespace ObteTia.Views
             // With no saved mask, the current text length decides how many mask characters appear.
             if (string.IsNullOrEmpty(txtPasswordFileShare1))
             {
-                ((TextBox)inpUserPasswordFileShare).Text = ((TextBox)inpUserPasswordFileShare).Text;
+                inpUserPasswordFileShare.Text = inpUserPasswordFileShare.Text;
             }
             else
             {
-                ((TextBox)inpUserPasswordFileShare).Text = txtPasswordFileShare1;
+                inpUserPasswordFileShare.Text = txtPasswordFileShare1;
             }
-            ((TextBox)inpUserPasswordFileShare).Text = new string(passwordChar, ((TextBox)inpUserPasswordFileShare).Text.Length);
-            ((TextBox)inpUserPasswordFileShare).Select(((TextBox)inpUserPasswordFileShare).Text.Length, 0);
+            inpUserPasswordFileShare.Text = new string(passwordChar, inpUserPasswordFileShare.Text.Length);
+            inpUserPasswordFileShare.Select(inpUserPasswordFileShare.Text.Length, 0);
         }
         private void inpUserPasswordFileShare_PasswordChanged(object sender, RoutedEventArgs e)
         {
@@ -105,17 +105,17 @@ namespace ObteTia.Views
                 // share fields.
                 if (HidePasswordFileShare.Visibility == Visibility.Visible)
                 {
-                    ((TextBox)inpUserPasswordFileShare).Text = txtPasswordFileShare;
+                    inpUserPasswordFileShare.Text = txtPasswordFileShare;
                     txtPasswordFileShare1 = txtPasswordFileShare;
                 }
                 else
                 {
                     // The masked text is saved for HidePasswordFileShare_Click to restore.
-                    txtPasswordFileShare1 = ((TextBox)inpUserPasswordFileShare).Text;
-                    ((TextBox)inpUserPasswordFileShare).Text = ((TextBox)inpUserPasswordFileShare).Text;
-                    ((TextBox)inpUserPasswordFileShare).Text = new string(passwordChar, ((TextBox)inpUserPasswordFileShare).Text.Length);
+                    txtPasswordFileShare1 = inpUserPasswordFileShare.Text;
+                    inpUserPasswordFileShare.Text = inpUserPasswordFileShare.Text;
+                    inpUserPasswordFileShare.Text = new string(passwordChar, inpUserPasswordFileShare.Text.Length);
                 }
-                ((TextBox)inpUserPasswordFileShare).Select(((TextBox)inpUserPasswordFileShare).Text.Length, 0);
+                inpUserPasswordFileShare.Select(inpUserPasswordFileShare.Text.Length, 0);
             }
         }
         private void RadioButton_Checked(object sender, RoutedEventArgs e)

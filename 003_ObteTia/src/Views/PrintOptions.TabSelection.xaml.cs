@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using static ObteTia.Helpers.Constants;
 
 namespace ObteTia.Views
 {
@@ -53,7 +54,7 @@ namespace ObteTia.Views
                                 break;
                             case "rmailtrackproveTabItem":
                                 {
-                                    viewModel.CurrentTabItemIndex = 1;
+                                    viewModel.CurrentTabItemIndex = RAppType.RMail;
                                     viewModel.CurrentTabItem = "rmailtrackproveTabItem";
                                     var iTrackValue = App.RegistryService.GetRememberSetting("RememberSettingsTrackProve");
                                     // The flag is compared with true, so a missing or false
@@ -81,7 +82,7 @@ namespace ObteTia.Views
                                 }
                             case "rmailencryptTabItem":
                                 {
-                                    viewModel.CurrentTabItemIndex = 2;
+                                    viewModel.CurrentTabItemIndex = RAppType.RMailEncrypt;
                                     viewModel.CurrentTabItem = "rmailencryptTabItem";
                                     var iValue = App.RegistryService.GetRememberSetting("RememberSettingsEncrypt");
                                     // If nothing is remembered, or the remembered flag has no
@@ -117,7 +118,7 @@ namespace ObteTia.Views
                                 }
                             case "rmailFileShareTabItem":
                                 {
-                                    viewModel.CurrentTabItemIndex = 3;
+                                    viewModel.CurrentTabItemIndex = RAppType.RMailFileShare;
                                     viewModel.CurrentTabItem = "rmailFileShareTabItem";
                                     var fileShareValue = App.RegistryService.GetRememberSetting("RememberSettingsFileShare");
                                     if (fileShareValue == true)
@@ -210,7 +211,7 @@ namespace ObteTia.Views
                                 }
                             case "rdocsTabItem":
                                 {
-                                    viewModel.CurrentTabItemIndex = 4;
+                                    viewModel.CurrentTabItemIndex = RAppType.RDocs;
                                     // The "No" choice shows the separate files text. The "Yes"
                                     // choice clears the common files text box and hides that text.
                                     if (viewModel.RbnRDocNoChecked == true)
@@ -221,7 +222,7 @@ namespace ObteTia.Views
                                     }
                                     else
                                     {
-                                        ((TextBox)InputRdocCommonFilesText).Text = "";
+                                        InputRdocCommonFilesText.Text = "";
                                         viewModel.RbnRDocNoChecked = false;
                                         viewModel.RbnRDocYesChecked = true;
                                         viewModel.SeparateRdocFilesText = Visibility.Collapsed;

@@ -324,7 +324,7 @@ namespace ObteTia.Views
                     // After any failure, such as a bad stored JSON value or a missing view model
                     // member, this still records which tab is current, so later steps know where
                     // the user is. The tracked mail tab has no case here, so CurrentTabItem stays
-                    // at its earlier value if that branch fails before line 43.
+                    // at its earlier value if that branch fails before it sets CurrentTabItem.
                     switch (tab.Name)
                     {
                         case "rsignTabItem":

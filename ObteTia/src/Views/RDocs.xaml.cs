@@ -133,7 +133,7 @@ namespace ObteTia.Views
                     
                 }
 
-                // The tracking state is read from the DataContext. Because line 182 sets the
+                // The tracking state is read from the DataContext. Because the forced check below sets the
                 // CheckBox directly rather than through the DataContext, this check can still see
                 // false after tracking was forced on here.
                 if (!((dynamic)this.DataContext).IsTrackReadersChecked)
